@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace Game.Shading.Runtime
+{
+    public static class LightProbesManager
+    {
+        public static float[] coefficients = new float[0];
+        public static float[] coefficientsOrg = new float[0];
+        public static List<Vector3> probePositions = null;
+        public static float[] dirFactors = new float[9];
+
+        public static LightProbesSpacePartition lightprobesSP = null;
+
+        public static bool bLevelStart = false;
+        public static bool bInitialized = false;
+        public static bool bReset = false;
+
+        public static void CollectProbesForFLs()
+        {
+            if (!bInitialized || !bLevelStart)
+                return;
+
+            if (LightmapSettings.lightProbes == null)
+                return;
+
+            FakePointLight[] fl = Object.FindObjectsOfType<FakePointLight>();
+            if (fl == null || fl.Length == 0)
+                return;
+
+            if (Application.isEditor)
+                Debug.Log("CollectProbesForFLs : " + fl.Length);
+
+            for (int i = 0; i < fl.Length; ++i)
+            {
+                fl[i].collectLightProbes();
+            }
+        }
+
+        public static bool Initialize()
+        {
+            if (bInitialized)
+                return true;
+
+            if (probePositions == null)
+                probePositions = new List<Vector3>();
+
+            if (probePositions == null)
+                return false;
+
+            bInitialized = true;
+
+            Debug.Log("LightProbesManager : Initialized ");
+
+            return true;
+        }
+
+        public static bool OnLevelStart(ref LightProbesSPVoxel sp)
+        {
+            return false;
+        }
+
+        public static void PreFrame()
+        {
+        }
+
+        public static void PostFrame()
+        {
+        }
+
+        public static void ResetLightProbe()
+        {
+        }
+
+        public static bool CollectLightProbes(Vector3 center, float radius, ref List<int> result)
+        {
+            return lightprobesSP.GetLightProbes(center, radius, ref result);
+        }
+    }
+}

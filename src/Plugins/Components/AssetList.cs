@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace Plugins.Components
+{
+    public class AssetList : MonoBehaviour {
+        public UnityEngine.Object[] list;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace ShaderUtils
+{
+	public class ShaderRuntime
+	{
+		public static bool inGameRuntime = false;
+		public static IShaderLoader loader = null;
+	}
+}
