@@ -597,7 +597,7 @@ public class Driver : MonoBehaviour
             filePath,
             delegate(Object obj, WWW www)
             {
-                int curVer = DriverVersionEntry.GenVersion(www.bytes);
+                object curVer = DriverVersionEntry.GenVersion(www.bytes);
                 isFileVersionValid = DriverVersionMgr.instance.IsTheSameVersionWithServer(filePath, curVer);
                 if(isFileVersionValid)
                 {

@@ -32,7 +32,7 @@ namespace Plugins.Utils
         /// <param name="onDownloaded">下载成功的回调</param>
         /// <param name="onDownloadFailed">下载失败的回调</param>
         /// <param name="onDownloadProgress">下载进度的回调，progress取值范围为(0, 1)</param>
-        public IEnumerator DownloadFile(string url, bool isAppendRandomVer, Action<WWW> onDownloaded, Action<string, string> onDownloadFailed, Action<float> onDownloadProgress)
+        public IEnumerator DownloadFile(string url, bool isAppendRandomVer, Action<WWW> onDownloaded, Action<string, string> onDownloadFailed, Action<float> onDownloadProgress = null)
         {
             return DownloadFile(url, isAppendRandomVer, onDownloaded, onDownloadFailed, onDownloadProgress, timeOutLimit, MAX_RETRYTIME);
         }

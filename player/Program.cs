@@ -1,0 +1,19 @@
+// Starts the Driver on the engine stand-in:
+//   player <persistentDataPath> <streamingAssetsPath> <versionName> [--loaddll] [--no-update] [--timeout seconds]
+// Exit code 0 only when the game started.
+using UnityEngine;
+
+if (args.Length < 3)
+{
+    Console.Error.WriteLine("usage: player <persistentDataPath> <streamingAssetsPath> <versionName> [--loaddll] [--no-update] [--timeout seconds]");
+    return 2;
+}
+EngineHost.SetPaths(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]));
+EngineHost.Version = args[2];
+int t = Array.IndexOf(args, "--timeout");
+float timeout = t > 0 ? float.Parse(args[t + 1]) : 60f;
+
+DriverScene.Load(args.Contains("--loaddll"), !args.Contains("--no-update"));
+bool started = DriverScene.Run(timeout);
+Console.WriteLine(started ? "Game started: UMain runs on the main camera." : EngineHost.QuitRequested ? "Quit." : "Timed out.");
+return started ? 0 : 1;

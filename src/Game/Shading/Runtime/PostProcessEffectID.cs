@@ -1,0 +1,7 @@
+namespace Game.Shading.Runtime
+{
+    public enum PostProcessEffectID
+    {
+        PPEID_BLOOMDOFCG = 0,
+    }
+}

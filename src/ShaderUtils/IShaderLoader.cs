@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ShaderUtils
+{
+	public interface IShaderLoader
+	{
+		Shader Find(string name);
+	}
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Unity engine (UnityEngine): Input, KeyCode and IMGUI (GUI.Button answers clicks the host queued).
+namespace UnityEngine
+{
+    public enum KeyCode { None = 0, B = 98 }
+
+    public static class Input
+    {
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
+    }
+
+    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+
+    public class GUIStyle
+    {
+        public int fontSize { get; set; }
+        public FontStyle fontStyle { get; set; }
+    }
+
+    public static class GUI
+    {
+        internal static readonly List<string> clicks = new List<string>();
+
+        public static bool Button(Rect position, string text) => Button(position, text, null);
+        public static bool Button(Rect position, string text, GUIStyle style) => clicks.Remove(text);
+    }
+}

@@ -1,0 +1,169 @@
+// Stand-in for the Unity engine (UnityEngine): Time, Application, Debug, Screen, SystemInfo, Profiler, Resources, Physics, Gizmos.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float time { get; internal set; }
+        public static float timeSinceLevelLoad { get; internal set; }
+        public static int frameCount { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+            timeSinceLevelLoad += deltaTime;
+        }
+
+        internal static void Reset()
+        {
+            frameCount = 0;
+            deltaTime = unscaledDeltaTime = time = timeSinceLevelLoad = 0f;
+            timeScale = 1f;
+        }
+    }
+
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static LogCallback logCallback;
+        internal static bool quitRequested;
+        static readonly List<(string name, AsyncOperation op, int frame)> loads = new List<(string, AsyncOperation, int)>();
+
+        public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "engine-standin", "persistent");
+        public static string streamingAssetsPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "engine-standin", "StreamingAssets");
+        public static string version { get; internal set; } = "1.0";
+        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static int targetFrameRate { get; set; } = -1;
+        public static string loadedLevelName { get; internal set; } = "";
+
+        public static void Quit() => quitRequested = true;
+        public static void RegisterLogCallback(LogCallback handler) => logCallback = handler;
+
+        public static AsyncOperation LoadLevelAsync(string levelName)
+        {
+            var op = new AsyncOperation();
+            loads.Add((levelName, op, Time.frameCount));
+            return op;
+        }
+
+        // Loads requested scenes one frame after the request: a new, empty scene with its main camera.
+        internal static void ProcessLoads()
+        {
+            foreach (var l in loads.Where(l => l.frame < Time.frameCount).ToList())
+            {
+                loads.Remove(l);
+                foreach (var go in GameObject.scene.Where(g => g.transform._parent == null && !g.keepOnLoad).ToList())
+                    Object.DestroyImmediate(go);
+                loadedLevelName = l.name;
+                Time.timeSinceLevelLoad = 0f;
+                var cam = new GameObject("Main Camera");
+                cam.tag = "MainCamera";
+                cam.transform.position = new Vector3(0f, 1f, -10f);
+                cam.AddComponent<Camera>();
+                l.op.isDone = true;
+            }
+        }
+
+        internal static void Reset()
+        {
+            loads.Clear();
+            logCallback = null;
+            quitRequested = false;
+            loadedLevelName = "";
+            targetFrameRate = -1;
+        }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => Write(message, LogType.Log);
+        public static void Log(object message, Object context) => Write(message, LogType.Log);
+        public static void LogWarning(object message) => Write(message, LogType.Warning);
+        public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
+        public static void LogWarningFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Warning);
+        public static void LogError(object message) => Write(message, LogType.Error);
+        public static void LogError(object message, Object context) => Write(message, LogType.Error);
+        public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace);
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+
+        [ThreadStatic] static bool inCallback;
+
+        static void Write(object message, LogType type, string stack = null)
+        {
+            var text = message == null ? "Null" : message.ToString();
+            if (type == LogType.Log) Console.WriteLine(text);
+            else Console.Error.WriteLine(type + ": " + text);
+            var cb = Application.logCallback;
+            if (cb == null || inCallback) return;
+            inCallback = true;
+            try { cb(text, stack ?? (type == LogType.Log ? "" : new StackTrace(2, false).ToString()), type); }
+            catch (Exception e) { Console.Error.WriteLine("Exception in log callback: " + e); }
+            finally { inCallback = false; }
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; internal set; } = 1280;
+        public static int height { get; internal set; } = 720;
+    }
+
+    public static class SystemInfo
+    {
+        public static bool supportsRenderTextures => true;
+        public static bool supportsImageEffects => true;
+        public static bool SupportsRenderTextureFormat(RenderTextureFormat format) => true;
+    }
+
+    // Memory figures come from the managed heap.
+    public static class Profiler
+    {
+        static uint Clamp(long v) => (uint)Math.Min(v, uint.MaxValue);
+        public static uint usedHeapSize => Clamp(GC.GetTotalMemory(false));
+        public static uint GetMonoHeapSize() => Clamp(GC.GetGCMemoryInfo().HeapSizeBytes);
+        public static uint GetMonoUsedSize() => Clamp(GC.GetTotalMemory(false));
+        public static uint GetTotalAllocatedMemory() => Clamp(GC.GetTotalAllocatedBytes());
+        public static uint GetTotalReservedMemory() => Clamp(GC.GetGCMemoryInfo().TotalCommittedBytes);
+        public static uint GetTotalUnusedReservedMemory() => Clamp(GC.GetGCMemoryInfo().TotalCommittedBytes - GC.GetTotalMemory(false));
+    }
+
+    public static class Resources
+    {
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+
+    // No colliders exist: rays hit nothing.
+    public static class Physics
+    {
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => false;
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}

@@ -1,0 +1,118 @@
+// Stand-in for the Unity engine (UnityEngine): particles, animation, lights, terrain, quality and lightmap settings. Values only.
+namespace UnityEngine
+{
+    // Adding one adds its renderer, as in the engine. isPlaying follows playOnAwake until Play or Stop is called.
+    [RequireComponent(typeof(ParticleSystemRenderer))]
+    public sealed class ParticleSystem : Component
+    {
+        int state;   // 0 untouched, 1 playing, 2 stopped
+
+        public float duration { get; set; } = 5f;
+        public float startLifetime { get; set; } = 5f;
+        public bool loop { get; set; } = true;
+        public bool playOnAwake { get; set; } = true;
+        public bool enableEmission { get; set; } = true;
+        public bool isPlaying => state == 1 || (state == 0 && playOnAwake && gameObject.activeInHierarchy);
+
+        public void Play() => state = 1;
+        public void Stop() => state = 2;
+    }
+
+    // isPlaying follows playAutomatically (with a clip) until Play or Stop is called.
+    public sealed class Animation : Behaviour
+    {
+        int state;
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public bool isPlaying => clip != null && (state == 1 || (state == 0 && playAutomatically && isActiveAndEnabled));
+
+        public bool Play()
+        {
+            if (clip == null) return false;
+            state = 1;
+            return true;
+        }
+        public void Stop() => state = 2;
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public sealed class Animator : Behaviour
+    {
+        public bool applyRootMotion { get; set; }
+    }
+
+    public sealed class Light : Behaviour
+    {
+        public LightType type { get; set; } = LightType.Point;
+        public LightShadows shadows { get; set; }
+    }
+
+    public sealed class Terrain : Behaviour { }
+
+    public static class QualitySettings
+    {
+        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
+        public static int pixelLightCount { get; set; } = 4;
+        public static int antiAliasing { get; set; }
+        public static int shadowCascades { get; set; } = 4;
+        public static ShadowProjection shadowProjection { get; set; } = ShadowProjection.StableFit;
+        public static float shadowDistance { get; set; } = 150f;
+        public static int masterTextureLimit { get; set; }
+
+        internal static void ResetState()
+        {
+            anisotropicFiltering = AnisotropicFiltering.Enable;
+            pixelLightCount = 4;
+            antiAliasing = 0;
+            shadowCascades = 4;
+            shadowProjection = ShadowProjection.StableFit;
+            shadowDistance = 150f;
+            masterTextureLimit = 0;
+        }
+    }
+
+    public static class LightmapSettings
+    {
+        public static LightProbes lightProbes { get; set; }
+        public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
+    }
+
+    public sealed class LightmapData
+    {
+        public Texture2D lightmapFar { get; set; }
+        public Texture2D lightmapNear { get; set; }
+    }
+
+    public sealed class LightProbes : Object
+    {
+        public Vector3[] positions { get; set; } = new Vector3[0];
+        public Rendering.SphericalHarmonicsL2[] bakedProbes { get; set; } = new Rendering.SphericalHarmonicsL2[0];
+        public int count => positions.Length;
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    // 9 coefficients for each of red, green and blue.
+    public struct SphericalHarmonicsL2
+    {
+        float[] c;
+
+        public float this[int rgb, int coefficient]
+        {
+            get => c == null ? 0f : c[rgb * 9 + coefficient];
+            set
+            {
+                c = c == null ? new float[27] : (float[])c.Clone();   // copy on write keeps value semantics
+                c[rgb * 9 + coefficient] = value;
+            }
+        }
+
+        public void Clear() => c = null;
+    }
+}
