@@ -13,7 +13,8 @@ EngineHost.Version = args[2];
 int t = Array.IndexOf(args, "--timeout");
 float timeout = t > 0 ? float.Parse(args[t + 1]) : 60f;
 
-DriverScene.Load(args.Contains("--loaddll"), !args.Contains("--no-update"));
+var driver = DriverScene.Load(args.Contains("--loaddll"), !args.Contains("--no-update"));
 bool started = DriverScene.Run(timeout);
+Console.WriteLine("ProgInfo: " + driver.driverUIParent.GetComponentsInChildren<UnityEngine.UI.Text>().FirstOrDefault(x => x.name == "ProgInfo")?.text);
 Console.WriteLine(started ? "Game started: UMain runs on the main camera." : EngineHost.QuitRequested ? "Quit." : "Timed out.");
 return started ? 0 : 1;

@@ -25,6 +25,7 @@ public class Lightning : MonoBehaviour
 	{
 		Shader.SetGlobalVector("g_lightningColor", new Vector4(0, 0, 0, 0));
 		Shader.SetGlobalVector("g_lightningDir", Vector3.zero);
+		enableLightningForAll = false;	// the keyword is cleared below: set it again when re-enabled
 
 		MeshRenderer[] meshRenderers = GameObject.FindObjectsOfType<MeshRenderer>();
 		if (meshRenderers != null && meshRenderers.Length > 0)

@@ -30,11 +30,11 @@ def version_list(files):
 def main(dll, out, version_name='1.0', dir_name='v1'):
     with open(dll, 'rb') as f:
         code = f.read()
-    load_view = bundle([('UDriverLoadView.prefab',
-                         'UDriverLoadView RectTransform\nUDriverLoadView/ProgInfo RectTransform Text\n')])
-    files = {
+    view = 'UDriverLoadView RectTransform\nUDriverLoadView/ProgInfo RectTransform Text\n'
+    load_view = bundle([('UDriverLoadView.prefab', view)])
+    files = {  # the server's load view is newer than the shipped one, so the update replaces it
         'GameVersion.assetbundle': bundle([('GameVersion.txt', version_name + '.0')]),
-        'XG/Driver/UDriverLoadView.assetbundle': load_view,
+        'XG/Driver/UDriverLoadView.assetbundle': bundle([('UDriverLoadView.prefab', view + 'UDriverLoadView/Tips RectTransform Text\n')]),
         'XG/Code/Assembly-CSharp.assetbundle': bundle([('Assembly-CSharp.bytes', code)]),
     }
     shipped = {'XG/Driver/UDriverLoadView.assetbundle': load_view}

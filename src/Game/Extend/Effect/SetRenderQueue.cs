@@ -26,7 +26,7 @@ namespace Game.Extend.Effect
             for (int i = 0; i < queues.Length && i < r.sharedMaterials.Length; i++)
                 r.sharedMaterials[i].renderQueue = queues[i];
         }
-        private void OnEnble()
+        private void OnEnable()
           {
             Start();
 

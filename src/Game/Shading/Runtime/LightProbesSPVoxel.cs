@@ -12,6 +12,8 @@ namespace Game.Shading.Runtime
         public float voxelSize = 4.0f;
 
         private Dictionary<(int, int, int), List<int>> _voxels;
+        private List<Vector3> _builtFrom;
+        private int _builtCount;
 
         private (int, int, int) ToVoxel(Vector3 pos)
         {
@@ -21,7 +23,8 @@ namespace Game.Shading.Runtime
         public void Build()
         {
             _voxels = new Dictionary<(int, int, int), List<int>>();
-            List<Vector3> positions = LightProbesManager.probePositions;
+            List<Vector3> positions = _builtFrom = LightProbesManager.probePositions;
+            _builtCount = positions != null ? positions.Count : 0;
             for (int i = 0; positions != null && i < positions.Count; ++i)
             {
                 var key = ToVoxel(positions[i]);
@@ -37,12 +40,13 @@ namespace Game.Shading.Runtime
 
         public override bool GetLightProbes(Vector3 center, float radius, ref List<int> result)
         {
-            if (_voxels == null)
+            List<Vector3> positions = LightProbesManager.probePositions;
+            // 探针列表换了或变了数量时重建
+            if (_voxels == null || _builtFrom != positions || _builtCount != (positions != null ? positions.Count : 0))
                 Build();
             if (result == null)
                 result = new List<int>();
 
-            List<Vector3> positions = LightProbesManager.probePositions;
             var (minX, minY, minZ) = ToVoxel(center - Vector3.one * radius);
             var (maxX, maxY, maxZ) = ToVoxel(center + Vector3.one * radius);
             int count = result.Count;

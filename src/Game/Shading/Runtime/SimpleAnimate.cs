@@ -60,10 +60,10 @@ namespace Game.Shading.Runtime
             if (this.animType == SimpleAnimateType.TRANSLATION)
             {
                 _curCycleTime += Time.deltaTime;
-                // Subtracting keeps the leftover time, so a long frame does not reset the phase:
-                // cycle 1, current 0.95, frame 0.1 gives 0.05.
+                // The remainder keeps the leftover time, so a long frame does not reset the phase:
+                // cycle 1, current 0.95, frame 0.1 gives 0.05 (a frame of 2.1 too).
                 if (_curCycleTime > cycleTime)
-                    _curCycleTime -= cycleTime;
+                    _curCycleTime %= cycleTime;
 
                 float curTimeNormed = _curCycleTime / cycleTime;
 
@@ -76,7 +76,7 @@ namespace Game.Shading.Runtime
             {
                 _curCycleTime += Time.deltaTime;
                 if (_curCycleTime > cycleTime)
-                    _curCycleTime -= cycleTime;
+                    _curCycleTime %= cycleTime;
 
                 float curTimeNormed = _curCycleTime / cycleTime;
 
