@@ -16,5 +16,5 @@ float timeout = t > 0 ? float.Parse(args[t + 1]) : 60f;
 var driver = DriverScene.Load(args.Contains("--loaddll"), !args.Contains("--no-update"));
 bool started = DriverScene.Run(timeout);
 Console.WriteLine("ProgInfo: " + driver.driverUIParent.GetComponentsInChildren<UnityEngine.UI.Text>().FirstOrDefault(x => x.name == "ProgInfo")?.text);
-Console.WriteLine(started ? "Game started: UMain runs on the main camera." : EngineHost.QuitRequested ? "Quit." : "Timed out.");
+Console.WriteLine(started ? "Game started: UMain runs on the main camera, game code from " + (Global.assembly.Location == "" ? "the DLL bundle." : Global.assembly.Location) : EngineHost.QuitRequested ? "Quit." : "Timed out.");
 return started ? 0 : 1;

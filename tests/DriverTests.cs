@@ -225,6 +225,7 @@ public class DriverTests : SceneTest
         Assert.True(Run(loadDll));
         Assert.True(driver == null);
         Assert.Equal("UGameStart", Application.loadedLevelName);
+        Assert.Equal("92.00%", ProgInfo().text);
         var asm = Camera.main.GetComponents<MonoBehaviour>().Single(c => c.GetType().Name == "UMain").GetType().Assembly;
         Assert.Same(Global.assembly, asm);
         Assert.Equal(loadDll, asm != typeof(UMain).Assembly);

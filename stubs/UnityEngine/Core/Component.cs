@@ -67,6 +67,5 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Scheduler.invokes.Add(new Scheduler.Timer { owner = this, method = methodName, due = Time.time + time });
         public void CancelInvoke() => Scheduler.invokes.RemoveAll(t => t.owner == this);
         public void CancelInvoke(string methodName) => Scheduler.invokes.RemoveAll(t => t.owner == this && t.method == methodName);
-        public bool IsInvoking(string methodName) => Scheduler.invokes.Any(t => t.owner == this && t.method == methodName);
     }
 }

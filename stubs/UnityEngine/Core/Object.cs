@@ -19,7 +19,6 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override string ToString() => name + " (" + GetType().FullName + ")";

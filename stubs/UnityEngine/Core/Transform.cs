@@ -138,7 +138,6 @@ namespace UnityEngine
         }
 
         List<Transform> Siblings => _parent?.children;
-        public int GetSiblingIndex() => Siblings?.IndexOf(this) ?? 0;
         public void SetSiblingIndex(int index)
         {
             var s = Siblings;

@@ -55,7 +55,6 @@ namespace UnityEngine
             return new Vector3(v.x, v.y, v.z) / v.w;
         }
         public Vector3 MultiplyPoint3x4(Vector3 p) => this * new Vector4(p.x, p.y, p.z, 1f);
-        public Vector3 MultiplyVector(Vector3 d) => this * new Vector4(d.x, d.y, d.z, 0f);
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -72,17 +71,6 @@ namespace UnityEngine
         {
             float f = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f), d = near - far;
             return new Matrix4x4 { m00 = f / aspect, m11 = f, m22 = (far + near) / d, m23 = 2f * far * near / d, m32 = -1f };
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                var m = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++) m[r, c] = this[c, r];
-                return m;
-            }
         }
 
         // Gauss-Jordan elimination; a singular matrix gives zero.

@@ -29,8 +29,6 @@ namespace UnityEngine
         // The camera rendering right now (set while its OnPostRender / OnRenderImage run), else null.
         public static Camera current { get; internal set; }
 
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-
         // Camera space looks down -z, as in the engine; scale is left out.
         public Matrix4x4 worldToCameraMatrix
         {

@@ -79,40 +79,11 @@ namespace UnityEngine
     public static class LightmapSettings
     {
         public static LightProbes lightProbes { get; set; }
-        public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
-    }
-
-    public sealed class LightmapData
-    {
-        public Texture2D lightmapFar { get; set; }
-        public Texture2D lightmapNear { get; set; }
     }
 
     public sealed class LightProbes : Object
     {
         public Vector3[] positions { get; set; } = new Vector3[0];
-        public Rendering.SphericalHarmonicsL2[] bakedProbes { get; set; } = new Rendering.SphericalHarmonicsL2[0];
         public int count => positions.Length;
-    }
-}
-
-namespace UnityEngine.Rendering
-{
-    // 9 coefficients for each of red, green and blue.
-    public struct SphericalHarmonicsL2
-    {
-        float[] c;
-
-        public float this[int rgb, int coefficient]
-        {
-            get => c == null ? 0f : c[rgb * 9 + coefficient];
-            set
-            {
-                c = c == null ? new float[27] : (float[])c.Clone();   // copy on write keeps value semantics
-                c[rgb * 9 + coefficient] = value;
-            }
-        }
-
-        public void Clear() => c = null;
     }
 }

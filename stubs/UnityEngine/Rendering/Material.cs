@@ -68,7 +68,6 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
         // No shader source to read: a property is there once set, and any "_Name" is taken as declared.
         public bool HasProperty(string name) =>
@@ -80,11 +79,6 @@ namespace UnityEngine
         }
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-        public string[] shaderKeywords
-        {
-            get => keywords.ToArray();
-            set => keywords = value == null ? new List<string>() : value.Distinct().ToList();
-        }
 
         public bool SetPass(int pass) => true;
     }
@@ -95,7 +89,6 @@ namespace UnityEngine
         static readonly Dictionary<string, float> gFloats = new Dictionary<string, float>();
         static readonly Dictionary<string, Vector4> gVectors = new Dictionary<string, Vector4>();
         static readonly Dictionary<string, Texture> gTextures = new Dictionary<string, Texture>();
-        static readonly Dictionary<string, Matrix4x4> gMatrices = new Dictionary<string, Matrix4x4>();
         static readonly HashSet<string> gKeywords = new HashSet<string>();
 
         Shader(string name) { this.name = name; }
@@ -114,20 +107,11 @@ namespace UnityEngine
 
         public static void SetGlobalFloat(string name, float value) => gFloats[name] = value;
         public static float GetGlobalFloat(string name) => gFloats.TryGetValue(name, out var v) ? v : 0f;
-        public static void SetGlobalInt(string name, int value) => gFloats[name] = value;
-        public static int GetGlobalInt(string name) => (int)GetGlobalFloat(name);
         public static void SetGlobalVector(string name, Vector4 value) => gVectors[name] = value;
         public static Vector4 GetGlobalVector(string name) => gVectors.TryGetValue(name, out var v) ? v : default;
         public static void SetGlobalColor(string name, Color value) => gVectors[name] = new Vector4(value.r, value.g, value.b, value.a);
-        public static Color GetGlobalColor(string name)
-        {
-            var v = GetGlobalVector(name);
-            return new Color(v.x, v.y, v.z, v.w);
-        }
         public static void SetGlobalTexture(string name, Texture value) => gTextures[name] = value;
         public static Texture GetGlobalTexture(string name) => gTextures.TryGetValue(name, out var v) ? v : null;
-        public static void SetGlobalMatrix(string name, Matrix4x4 value) => gMatrices[name] = value;
-        public static Matrix4x4 GetGlobalMatrix(string name) => gMatrices.TryGetValue(name, out var v) ? v : default;
 
         public static void EnableKeyword(string keyword) => gKeywords.Add(keyword);
         public static void DisableKeyword(string keyword) => gKeywords.Remove(keyword);
@@ -139,7 +123,6 @@ namespace UnityEngine
             gFloats.Clear();
             gVectors.Clear();
             gTextures.Clear();
-            gMatrices.Clear();
             gKeywords.Clear();
             globalMaximumLOD = -1;
         }

@@ -26,15 +26,10 @@ namespace UnityEngine
             foreach (var r in visible.Where(r => !now.Contains(r)).ToArray())
             {
                 visible.Remove(r);
-                r.visible = false;
                 Send(r, "OnBecameInvisible");
             }
             foreach (var r in now)
-                if (visible.Add(r))
-                {
-                    r.visible = true;
-                    Send(r, "OnBecameVisible");
-                }
+                if (visible.Add(r)) Send(r, "OnBecameVisible");
         }
 
         static void Send(Renderer r, string message)
@@ -84,7 +79,6 @@ namespace UnityEngine
             RenderTexture.ResetState();
             QualitySettings.ResetState();
             LightmapSettings.lightProbes = null;
-            LightmapSettings.lightmaps = new LightmapData[0];
         }
     }
 }

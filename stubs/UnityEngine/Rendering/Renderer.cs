@@ -4,10 +4,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] mats = new Material[0];
-        [NonSerialized] internal bool visible;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => visible;
         public bool castShadows { get; set; } = true;
         public bool receiveShadows { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
@@ -96,7 +94,6 @@ namespace UnityEngine
         Vector3[] verts = new Vector3[0];
         Vector3[] norms = new Vector3[0];
         Vector2[] uvs = new Vector2[0];
-        Color[] cols = new Color[0];
         int[] tris = new int[0];
 
         static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
@@ -112,7 +109,6 @@ namespace UnityEngine
         }
         public Vector3[] normals { get => Copy(norms); set => norms = Copy(value); }
         public Vector2[] uv { get => Copy(uvs); set => uvs = Copy(value); }
-        public Color[] colors { get => Copy(cols); set => cols = Copy(value); }
         public int[] triangles
         {
             get => Copy(tris);
@@ -146,7 +142,6 @@ namespace UnityEngine
             verts = new Vector3[0];
             norms = new Vector3[0];
             uvs = new Vector2[0];
-            cols = new Color[0];
             tris = new int[0];
             bounds = default;
         }
@@ -157,7 +152,6 @@ namespace UnityEngine
             m.verts = Copy(verts);
             m.norms = Copy(norms);
             m.uvs = Copy(uvs);
-            m.cols = Copy(cols);
             m.tris = Copy(tris);
             return m;
         }

@@ -19,8 +19,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
