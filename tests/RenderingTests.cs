@@ -22,10 +22,6 @@ public class RenderingTests : SceneTest
 
     static void ResetStatics()
     {
-        LightProbesManager.bInitialized = LightProbesManager.bLevelStart = false;
-        LightProbesManager.probePositions = null;
-        LightProbesManager.coefficients = new float[0];
-        LightProbesManager.lightprobesSP = null;
         FakePointLightSettings.bRealLight = false;
         NormalDepthRenderPassSettings.AllowNormalDepthTotalCount = 100;
     }
@@ -72,17 +68,20 @@ public class RenderingTests : SceneTest
     static PostProcessMobileBloomDofColorGrading BloomEffect(Camera cam) =>
         (PostProcessMobileBloomDofColorGrading)Pass<PostProcessRenderPass>(cam, RenderPassID.RPID_POSTPROCESS).GetPostEffect(PostProcessEffectID.PPEID_BLOOMDOFCG);
 
-    // The level's probes as its start hands them to LightProbesManager (OnLevelStart is left empty).
-    static LightProbesSPVoxel LevelProbes(params Vector3[] positions)
+    // The level's baked probes (coefficient k of a probe: 1 + k / 100) and its LightProbeMgrProxy, started on the next frame.
+    static LightProbeMgrProxy LevelProbes(params Vector3[] positions)
     {
-        LightmapSettings.lightProbes = new LightProbes { positions = positions };
-        Assert.True(LightProbesManager.Initialize());
-        LightProbesManager.probePositions.AddRange(positions);
-        LightProbesManager.coefficients = new float[positions.Length * 27];
-        LightProbesManager.lightprobesSP = new LightProbesSPVoxel { voxelSize = 2f };
-        LightProbesManager.bLevelStart = true;
-        return (LightProbesSPVoxel)LightProbesManager.lightprobesSP;
+        LightmapSettings.lightProbes = new LightProbes { positions = positions, coefficients = Baked(positions.Length) };
+        var go = Inactive("LightProbes");
+        var proxy = go.AddComponent<LightProbeMgrProxy>();
+        proxy.sp = new LightProbesSPVoxel { voxelSize = 2f };
+        go.SetActive(true);
+        return proxy;
     }
+
+    static float[] Baked(int probes) => Enumerable.Range(0, probes * 27).Select(i => 1 + i % 27 / 100f).ToArray();
+
+    static float[] Probe(int index) => LightmapSettings.lightProbes.coefficients.Skip(index * 27).Take(27).ToArray();
 
     static FakePointLight PointLight(string name, Vector3 position, float range)
     {
@@ -238,9 +237,9 @@ public class RenderingTests : SceneTest
         Assert.Equal(new[] { 0, 1 }, fl.lightProbes.OrderBy(i => i));
         // Probe 0, 1 away: Y00 * colour * intensity * 4 (probe scale) * falloff 1/(1 + 1/4) * 2 * 2.956793.
         float red = 0.2820948f * 0.5f * 4f * 0.8f * 2f * 2.956793f;
-        Assert.Equal(red, LightProbesManager.coefficients[0], 3);
-        Assert.Equal(red * 0.5f, LightProbesManager.coefficients[1], 3);
-        Assert.All(LightProbesManager.coefficients.Skip(54), c => Assert.Equal(0f, c));
+        Assert.Equal(1 + red, Probe(0)[0], 3);
+        Assert.Equal(1.01f + red * 0.5f, Probe(0)[1], 3);
+        Assert.Equal(Baked(1), Probe(2));
     }
 
     static int[] Stencil(Material m) =>
@@ -269,32 +268,38 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R7_LightProbesManager_CollectsProbesForEachFakePointLight()
+    public void R7_LightProbeMgrProxy_LightsTheLevelsProbesOnceAFrameAndResetsThem()
     {
         StartGame();
-        var proxyGo = Inactive("LightProbes");
-        var proxy = proxyGo.AddComponent<LightProbeMgrProxy>();
-        proxy.sp = new LightProbesSPVoxel { voxelSize = 2f };
-        proxy.debugDrawPartition = true;
-        proxyGo.SetActive(true);
-        Frames(1);
-        LevelProbes(new Vector3(0, 0, 10), new Vector3(3, 0, 10), new Vector3(-3, 0, 10), new Vector3(10, 0, 10));
-        LightProbesManager.lightprobesSP = proxy.sp;
+        var proxy = LevelProbes(new Vector3(0, 0, 10), new Vector3(3, 0, 10), new Vector3(-3, 0, 10), new Vector3(10, 0, 10));
         var a = PointLight("A", new Vector3(-2, 0, 10), 2.5f);
         var b = PointLight("B", new Vector3(2, 0, 10), 2.5f);
-        LightProbesManager.CollectProbesForFLs();
+        Frames(3);
         Assert.Equal(new[] { 0, 2 }, a.lightProbes.OrderBy(i => i));
         Assert.Equal(new[] { 0, 1 }, b.lightProbes.OrderBy(i => i));
-        Frames(1);   // the lights add their SH; the proxy draws its partition
-        Assert.NotEqual(0f, LightProbesManager.coefficients[0]);
-        Assert.Equal(0f, LightProbesManager.coefficients[3 * 27]);
+        // Y00 * intensity 4 * falloff 1/(1 + d²/6.25) * 2 * 2.956793: probe 0, 2 away from both lights, gets both once.
+        float sh = 0.2820948f * 4f * 2f * 2.956793f;
+        Assert.Equal(1 + 2 * sh / 1.64f, Probe(0)[0], 3);
+        Assert.Equal(1 + sh / 1.16f, Probe(1)[0], 3);
+        Assert.Equal(Baked(1), Probe(3));   // out of range
+        UnityEngine.Object.Destroy(proxy.gameObject);
+        Frames(2);
+        Assert.Equal(Baked(4), LightmapSettings.lightProbes.coefficients);
+        Assert.Empty(a.lightProbes);
+        // A level with no probes: the level does not start, and the lights collect and add nothing.
+        LightmapSettings.lightProbes = null;
+        LightProbesSPVoxel sp = null;
+        Assert.False(LightProbesManager.OnLevelStart(ref sp));
+        Frames(1);
+        Assert.Empty(a.lightProbes);
     }
 
     [Fact]
     public void R7_ProbePartition_AnswersProbesWithinRadiusAcrossVoxels()
     {
         var sp = LevelProbes(new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(1.9f, 0, 0), new Vector3(2.1f, 0, 0),
-                             new Vector3(0, 0, -3.9f), new Vector3(5, 5, 5));
+                             new Vector3(0, 0, -3.9f), new Vector3(5, 5, 5)).sp;
+        Frames(1);
         var result = new List<int> { 99 };
         Assert.True(sp.GetLightProbes(Vector3.zero, 2f, ref result));   // appends
         Assert.Equal(new[] { 0, 1, 2, 99 }, result.OrderBy(i => i));
@@ -302,10 +307,6 @@ public class RenderingTests : SceneTest
         Assert.True(sp.GetLightProbes(new Vector3(0, 0, -2), 2f, ref result));
         Assert.Equal(new[] { 4 }, result);
         Assert.False(sp.GetLightProbes(new Vector3(20, 0, 0), 1f, ref result));
-        // Probes added after the first query are found too.
-        LightProbesManager.probePositions.Add(new Vector3(20, 0, 0.5f));
-        Assert.True(sp.GetLightProbes(new Vector3(20, 0, 0), 1f, ref result));
-        Assert.Equal(new[] { 4, 6 }, result);
     }
 
     [Fact]
@@ -325,6 +326,31 @@ public class RenderingTests : SceneTest
         go.transform.position = new Vector3(0, 0, 10);
         Frames(30);
         Near(Vector3.one * 40, go.transform.localScale);
+    }
+
+    [Fact]
+    public void R8_LightStreakOcclusion_OccluderOnItsLayerHidesTheStreak()
+    {
+        StartGame();
+        var go = Box("Streak", new Vector3(0, 0, 10));
+        go.transform.localScale = Vector3.one * 4;
+        go.AddComponent<LightStreakOcclusion>();
+        go.SetActive(true);
+        var wall = new GameObject("Wall");
+        wall.transform.localScale = new Vector3(3, 3, 1);
+        wall.AddComponent<Collider>();
+        foreach (var (position, layer, hides) in new[] {
+            (new Vector3(0, 0, 5), "LightStreakOccluder", true),
+            (new Vector3(5, 0, 5), "LightStreakOccluder", false),      // moved out of the ray
+            (new Vector3(0, 0, 5), "Default", false),
+            (new Vector3(0, 0, 15), "LightStreakOccluder", false),     // behind the streak
+            (new Vector3(0, 0, -600), "LightStreakOccluder", false) }) // behind the camera, out of reach
+        {
+            wall.transform.position = position;
+            wall.layer = LayerMask.NameToLayer(layer);
+            Frames(30);
+            Near(hides ? Vector3.zero : Vector3.one * 4, go.transform.localScale);
+        }
     }
 
     [Fact]

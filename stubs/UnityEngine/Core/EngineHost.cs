@@ -64,6 +64,7 @@ namespace UnityEngine
                 foreach (var c in go.components) c.destroyed = true;
             }
             GameObject.scene.Clear();
+            LightmapSettings.lightProbes = null;
             Lifecycle.destroyQueue.Clear();
             Lifecycle.pendingStart.Clear();
             Scheduler.Clear();

@@ -148,10 +148,31 @@ namespace UnityEngine
         public static void UnloadAsset(Object assetToUnload) { }
     }
 
-    // No colliders exist: rays hit nothing.
+    // A ray hits the enabled Colliders of active objects on the layers of its mask, within its distance;
+    // a Collider's shape is its object's world box (the unit cube scaled by lossyScale, at its position).
     public static class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => false;
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+        {
+            Vector3 d = direction.normalized;
+            foreach (var c in Object.FindObjectsOfType<Collider>())
+            {
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                Vector3 from = origin - c.transform.position, half = c.transform.lossyScale * 0.5f;
+                float[] o = { from.x, from.y, from.z }, h = { Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z) }, dir = { d.x, d.y, d.z };
+                float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
+                for (int i = 0; i < 3; i++)
+                {
+                    if (dir[i] == 0f) { if (o[i] < -h[i] || o[i] > h[i]) exit = float.NegativeInfinity; continue; }
+                    float t1 = (-h[i] - o[i]) / dir[i], t2 = (h[i] - o[i]) / dir[i];
+                    enter = Mathf.Max(enter, Mathf.Min(t1, t2));
+                    exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+                }
+                // A ray that starts inside a box does not hit it, as in Unity.
+                if (enter <= exit && enter >= 0f && enter <= maxDistance) return true;
+            }
+            return false;
+        }
     }
 
     public class Collider : Component

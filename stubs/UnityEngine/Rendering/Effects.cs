@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): particles, animation, lights, terrain, quality and lightmap settings. Values only.
+// Stand-in for the Unity engine (UnityEngine): particles, animation, lights, terrain, quality and lightmap settings, light probes. Values only.
 namespace UnityEngine
 {
     // Adding one adds its renderer, as in the engine. isPlaying follows playOnAwake until Play or Stop is called.
@@ -83,7 +83,11 @@ namespace UnityEngine
 
     public sealed class LightProbes : Object
     {
+        float[] _coefficients = new float[0];
+
         public Vector3[] positions { get; set; } = new Vector3[0];
+        // 27 floats a probe (9 SH terms × RGB); as in Unity, reading and writing copy the array.
+        public float[] coefficients { get => (float[])_coefficients.Clone(); set => _coefficients = (float[])value.Clone(); }
         public int count => positions.Length;
     }
 }

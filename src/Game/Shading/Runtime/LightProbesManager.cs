@@ -58,19 +58,65 @@ namespace Game.Shading.Runtime
 
         public static bool OnLevelStart(ref LightProbesSPVoxel sp)
         {
-            return false;
+            if (!Initialize())
+                return false;
+
+            LightProbes probes = LightmapSettings.lightProbes;
+            if (probes == null)
+                return false;
+
+            probePositions.Clear();
+            probePositions.AddRange(probes.positions);
+            coefficientsOrg = probes.coefficients;
+            coefficients = (float[])coefficientsOrg.Clone();
+
+            if (sp == null)
+                sp = new LightProbesSPVoxel();
+            sp.Build();
+            lightprobesSP = sp;
+
+            bLevelStart = true;
+            bReset = false;
+
+            CollectProbesForFLs();
+
+            return true;
         }
 
+        //每帧第一个点光源加SH之前，恢复烘焙的系数
         public static void PreFrame()
         {
+            if (!bLevelStart || bReset)
+                return;
+
+            System.Array.Copy(coefficientsOrg, coefficients, coefficients.Length);
+            bReset = true;
         }
 
+        //每帧所有点光源加完SH之后，交给探针
         public static void PostFrame()
         {
+            if (!bLevelStart || !bReset)
+                return;
+
+            LightmapSettings.lightProbes.coefficients = coefficients;
+            bReset = false;
         }
 
         public static void ResetLightProbe()
         {
+            if (bLevelStart && LightmapSettings.lightProbes != null)
+                LightmapSettings.lightProbes.coefficients = coefficientsOrg;
+
+            FakePointLight[] fl = Object.FindObjectsOfType<FakePointLight>();
+            for (int i = 0; i < fl.Length; ++i)
+            {
+                fl[i].ClearLightProbes();
+            }
+
+            bLevelStart = false;
+            bReset = false;
+            lightprobesSP = null;
         }
 
         public static bool CollectLightProbes(Vector3 center, float radius, ref List<int> result)

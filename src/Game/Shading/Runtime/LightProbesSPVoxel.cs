@@ -4,30 +4,28 @@ using UnityEngine;
 namespace Game.Shading.Runtime
 {
     /// <summary>
-    /// 体素划分：每个体素记录落在其中的探针
+    /// 体素划分：每个体素记录落在其中的探针，关卡开始时由LightProbesManager.probePositions建立
     /// </summary>
     [System.Serializable]
     public class LightProbesSPVoxel : LightProbesSpacePartition
     {
         public float voxelSize = 4.0f;
 
-        private Dictionary<(int, int, int), List<int>> _voxels;
-        private List<Vector3> _builtFrom;
-        private int _builtCount;
+        private Dictionary<Vector3, List<int>> _voxels;
 
-        private (int, int, int) ToVoxel(Vector3 pos)
+        //体素的整数坐标
+        private Vector3 ToVoxel(Vector3 pos)
         {
-            return (Mathf.FloorToInt(pos.x / voxelSize), Mathf.FloorToInt(pos.y / voxelSize), Mathf.FloorToInt(pos.z / voxelSize));
+            return new Vector3(Mathf.FloorToInt(pos.x / voxelSize), Mathf.FloorToInt(pos.y / voxelSize), Mathf.FloorToInt(pos.z / voxelSize));
         }
 
         public void Build()
         {
-            _voxels = new Dictionary<(int, int, int), List<int>>();
-            List<Vector3> positions = _builtFrom = LightProbesManager.probePositions;
-            _builtCount = positions != null ? positions.Count : 0;
+            _voxels = new Dictionary<Vector3, List<int>>();
+            List<Vector3> positions = LightProbesManager.probePositions;
             for (int i = 0; positions != null && i < positions.Count; ++i)
             {
-                var key = ToVoxel(positions[i]);
+                Vector3 key = ToVoxel(positions[i]);
                 List<int> list;
                 if (!_voxels.TryGetValue(key, out list))
                 {
@@ -40,22 +38,19 @@ namespace Game.Shading.Runtime
 
         public override bool GetLightProbes(Vector3 center, float radius, ref List<int> result)
         {
-            List<Vector3> positions = LightProbesManager.probePositions;
-            // 探针列表换了或变了数量时重建
-            if (_voxels == null || _builtFrom != positions || _builtCount != (positions != null ? positions.Count : 0))
-                Build();
             if (result == null)
                 result = new List<int>();
 
-            var (minX, minY, minZ) = ToVoxel(center - Vector3.one * radius);
-            var (maxX, maxY, maxZ) = ToVoxel(center + Vector3.one * radius);
+            List<Vector3> positions = LightProbesManager.probePositions;
+            Vector3 min = ToVoxel(center - Vector3.one * radius);
+            Vector3 max = ToVoxel(center + Vector3.one * radius);
             int count = result.Count;
-            for (int x = minX; x <= maxX; ++x)
-                for (int y = minY; y <= maxY; ++y)
-                    for (int z = minZ; z <= maxZ; ++z)
+            for (float x = min.x; x <= max.x; ++x)
+                for (float y = min.y; y <= max.y; ++y)
+                    for (float z = min.z; z <= max.z; ++z)
                     {
                         List<int> list;
-                        if (!_voxels.TryGetValue((x, y, z), out list))
+                        if (!_voxels.TryGetValue(new Vector3(x, y, z), out list))
                             continue;
                         foreach (int idx in list)
                         {
@@ -71,9 +66,9 @@ namespace Game.Shading.Runtime
             if (_voxels == null)
                 return;
             Vector3 size = Vector3.one * voxelSize;
-            foreach (var (x, y, z) in _voxels.Keys)
+            foreach (Vector3 voxel in _voxels.Keys)
             {
-                Vector3 min = new Vector3(x, y, z) * voxelSize;
+                Vector3 min = voxel * voxelSize;
                 Debug.DrawLine(min, min + size, new Color(1.0f, 1.0f, 0.0f));
             }
         }
