@@ -1,17 +1,24 @@
 // Starts the Driver on the engine stand-in:
-//   player <persistentDataPath> <streamingAssetsPath> <versionName> [--loaddll] [--no-update] [--timeout seconds]
+//   player <persistentDataPath> <streamingAssetsPath> <versionName> [--loaddll] [--no-update] [--sdk RESULT] [--timeout seconds]
 // Exit code 0 only when the game started.
 using UnityEngine;
 
 if (args.Length < 3)
 {
-    Console.Error.WriteLine("usage: player <persistentDataPath> <streamingAssetsPath> <versionName> [--loaddll] [--no-update] [--timeout seconds]");
+    Console.Error.WriteLine("usage: player <persistentDataPath> <streamingAssetsPath> <versionName> [--loaddll] [--no-update] [--sdk RESULT] [--timeout seconds]");
     return 2;
 }
 EngineHost.SetPaths(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]));
 EngineHost.Version = args[2];
 int t = Array.IndexOf(args, "--timeout");
 float timeout = t > 0 ? float.Parse(args[t + 1]) : 60f;
+// --sdk RESULT: the SDK is on and answers checkAppVersion with RESULT (a CheckAppVersionResult name).
+int s = Array.IndexOf(args, "--sdk");
+if (s > 0)
+{
+    SDKProxy.instance.sdkEnabled = true;
+    SDKProxy.instance.checkAppVersionResult = Enum.Parse<CheckAppVersionResult>(args[s + 1]);
+}
 
 var driver = DriverScene.Load(args.Contains("--loaddll"), !args.Contains("--no-update"));
 bool started = DriverScene.Run(timeout);

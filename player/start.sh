@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the Driver on the engine stand-in with sample data: builds, makes the data, serves the update
 # server's files on a free port of 127.0.0.1 (requests logged in $WORK/server.log), writes the dev file and runs player/.
-#   bash player/start.sh [--no-server] [--loaddll] [--no-update]
+#   bash player/start.sh [--no-server] [--loaddll] [--no-update] [--sdk RESULT]
 # The persistent data stays in $WORK (default /tmp/unity-client-run) between runs.
 set -euo pipefail
 cd "$(dirname "$0")/.."
