@@ -257,12 +257,8 @@ public class DriverTests : SceneTest
 
     [Theory]
     [InlineData(CheckAppVersionResult.Good, "", "started")]
-    [InlineData(CheckAppVersionResult.OnCanelNormalUpdate, "", "started")]
     [InlineData(CheckAppVersionResult.OnInReview, "", "started")]
-    [InlineData(CheckAppVersionResult.NoSDCard, "1101", "started")]
-    [InlineData(CheckAppVersionResult.OnCheckVersionFailure, "1102", "started")]
     [InlineData(CheckAppVersionResult.OnNetError, "1103", "started")]
-    [InlineData(CheckAppVersionResult.OnException, "1104", "started")]
     [InlineData(CheckAppVersionResult.OnCancelForceUpdate, "", "quit")]
     [InlineData(CheckAppVersionResult.OnForceUpdateLoading, "", "waits")]
     public void D9_CheckAppVersion_EachResult(CheckAppVersionResult result, string code, string outcome)

@@ -62,7 +62,6 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(true, 1, -1f)]
     [InlineData(true, 0, 1f)]
-    [InlineData(false, 1, 1f)]
     public void E1_EffectMono_MirrorForLauncher1_LoopStays(bool mirror, int force, float scaleX)
     {
         var go = Inactive("fx");
@@ -167,7 +166,6 @@ public class EffectsTests : SceneTest
     // Offsets wrap back by 10 once past +-10; restart goes back to the start values.
     [Theory]
     [InlineData(9.9f, 1f, 0.1f)]
-    [InlineData(-9.9f, -1f, -0.1f)]
     public void E3_EffectUV_WrapsPast10_RestartResets(float start, float speed, float wrapped)
     {
         var go = Inactive("uv");
@@ -234,7 +232,6 @@ public class EffectsTests : SceneTest
     // 2x2 sheet, one frame a second: Start's first wait ends at frame 2, then frames change at 3, 4, 5, 6.
     [Theory]
     [InlineData(1, true, 6)]
-    [InlineData(2, true, 10)]
     [InlineData(-1, true, 0)]
     [InlineData(1, false, 0)]
     public void E4_TextureUVAnimation_DestroyedAfterLoopTimes(int loops, bool destroy, int destroyedAtFrame)

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The library calls L1-L9 of ../shared/JOBS.md.
+// Library jobs L1-L9: the plugins and helpers as the Driver and the game call them.
 public class LibraryTests : SceneTest
 {
     // SimpleLogger.instance opened its log file and registered its log callback at its first use, under the data path

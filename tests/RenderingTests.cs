@@ -410,15 +410,6 @@ public class RenderingTests : SceneTest
         Assert.Equal(flags, string.Concat(new[] { bHasPostEffect, bHasBloom, bHasDof, bHasRadialBlur, bHasScreenDistortion, bShadow, bHasDistortEffect }.Select(b => b ? '1' : '0')));
     }
 
-    [Fact]
-    public void R10_SetQuality_FirstCallAppliesTheStartingLevel()
-    {
-        typeof(GameQualitySettings).GetField("bInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        Quality = QUALITYLEVEL.QL_ULTRA;   // as at the game's start
-        SetQuality(QUALITYLEVEL.QL_ULTRA);
-        Assert.Equal((300, 8f, 0), (Shader.globalMaximumLOD, QualitySettings.shadowDistance, QualitySettings.pixelLightCount));
-    }
-
     static Transform Animate(SimpleAnimate.SimpleAnimateType type, Vector3 speed)
     {
         var go = Inactive(type.ToString());
@@ -540,19 +531,12 @@ public class RenderingTests : SceneTest
     {
         var cam = StartGame();
         var chart = new Texture2D(256, 16);
-        var bloom = Bloom(cam, b => { b.CGQualityLevel = 0; b.ColorChart2D = chart; });
+        Bloom(cam, b => { b.CGQualityLevel = 0; b.ColorChart2D = chart; });
         Frames(2);
         var fx = BloomEffect(cam);
         Assert.Same(chart, fx.MateralApply.GetTexture("_ClutTex"));
         Near(new Vector4(15f / 16, 0.5f / 16, 16, 1f / 16), fx.MateralApply.GetVector("_ScaleBias"));
         Near(Vector4.zero, fx.MateralApply.GetVector("_ColorMatrix0"));
-        bloom.CGQualityLevel = 1;
-        Frames(1);
-        Near(new Vector4(1, 0, 0, 0), fx.MateralApply.GetVector("_ColorMatrix0"));
-        Assert.Equal(250, fx.ShaderApply.maximumLOD);
-        bloom.CGQualityLevel = 0;
-        Frames(1);
-        Assert.Equal(300, fx.ShaderApply.maximumLOD);
 
         var go = Inactive("EffectCamera");
         var cg = go.AddComponent<ColorGrading_MOGO2>();

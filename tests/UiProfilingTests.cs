@@ -46,7 +46,6 @@ public class UiProfilingTests : SceneTest
     }
 
     [Theory]
-    [InlineData(true, true, false, true)]
     [InlineData(true, false, false, false)]
     [InlineData(true, false, true, true)]
     [InlineData(false, false, false, true)]

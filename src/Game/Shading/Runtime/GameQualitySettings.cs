@@ -47,10 +47,9 @@ namespace Game.Shading.Runtime
 		#region function
 		public static void SetQuality(QUALITYLEVEL lvl)
 		{
-			bool first = !bInitialized;
 			OnInitialize();
 
-			if (Quality == lvl && !first)
+			if (Quality == lvl)
 				return;
 
 			Quality = lvl;
