@@ -13,16 +13,11 @@ namespace UnityEngine
         public GameObject gameObject { get => _go; internal set => _go = value; }
         public Transform transform => _go?.transform;
         public override string name { get => _go?.name; set { if (_go != null) _go.name = value; } }
-        public string tag { get => _go.tag; set => _go.tag = value; }
 
-        public Component GetComponent(Type type) => _go.GetComponent(type);
         public T GetComponent<T>() => _go.GetComponent<T>();
         public T[] GetComponents<T>() => _go.GetComponents<T>();
         public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => _go.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _go.GetComponentsInChildren<T>(includeInactive);
-
-        public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -47,7 +42,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Scheduler.Start(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var m = Messages.Find(GetType(), methodName, value == null ? 0 : 1) ?? Messages.Find(GetType(), methodName, 0);
@@ -60,12 +54,9 @@ namespace UnityEngine
             return e == null ? null : Scheduler.Start(this, e, methodName);
         }
         public void StopCoroutine(string methodName) => Scheduler.Stop(c => c.owner == this && c.method == methodName);
-        public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(c => c.owner == this && c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Scheduler.Stop(c => c == routine);
         public void StopAllCoroutines() => Scheduler.Stop(c => c.owner == this);
 
         public void Invoke(string methodName, float time) => Scheduler.invokes.Add(new Scheduler.Timer { owner = this, method = methodName, due = Time.time + time });
-        public void CancelInvoke() => Scheduler.invokes.RemoveAll(t => t.owner == this);
         public void CancelInvoke(string methodName) => Scheduler.invokes.RemoveAll(t => t.owner == this && t.method == methodName);
     }
 }

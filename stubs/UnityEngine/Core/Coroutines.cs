@@ -11,8 +11,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -24,14 +22,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal string method;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal object wait;
@@ -59,7 +55,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, method = method, routine = routine };
+            var co = new Coroutine { owner = owner, method = method };
             co.stack.Push(routine);
             running.Add(co);
             Advance(co);
@@ -107,10 +103,8 @@ namespace UnityEngine
             }
         }
 
-        static bool Ready(Coroutine co, bool endOfFrame)
+        static bool Ready(Coroutine co)
         {
-            if (co.wait is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
             switch (co.wait)
             {
                 case Coroutine other: return other.done;
@@ -121,12 +115,11 @@ namespace UnityEngine
         }
 
         // Resumes the coroutines whose wait is over, and fires due Invoke timers.
-        internal static void Resume(bool endOfFrame)
+        internal static void Resume()
         {
             foreach (var co in running.ToArray())
-                if (!co.done && Ready(co, endOfFrame)) Advance(co);
+                if (!co.done && Ready(co)) Advance(co);
             running.RemoveAll(c => c.done);
-            if (endOfFrame) return;
             foreach (var t in invokes.ToArray())
             {
                 if (t.owner == null) { invokes.Remove(t); continue; }

@@ -1,4 +1,4 @@
-// The stand-in's own host control (not a Unity type): paths, screen, frame stepping, input queues, reset.
+// The stand-in's own host control (not a Unity type): paths, screen, frame stepping, the click queue, reset.
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public static bool QuitRequested => Application.quitRequested;
         public static void QueueClick(string buttonLabel) => GUI.clicks.Add(buttonLabel);
-        public static void PressKey(KeyCode key) => Input.keysDown.Add(key);
 
         // One frame, in the engine's order.
         public static void Step(float deltaTime = 1f / 30f)
@@ -30,13 +29,11 @@ namespace UnityEngine
             Application.ProcessLoads();
             Lifecycle.RunStarts();
             Lifecycle.Broadcast("Update");
-            Scheduler.Resume(false);
+            Scheduler.Resume();
             Lifecycle.Broadcast("LateUpdate");
             RenderLoop.RenderFrame();
             Lifecycle.Broadcast("OnGUI");
-            Scheduler.Resume(true);
             Lifecycle.ProcessDestroyQueue();
-            Input.keysDown.Clear();
             GUI.clicks.Clear();
         }
 
@@ -68,7 +65,6 @@ namespace UnityEngine
             Lifecycle.destroyQueue.Clear();
             Lifecycle.pendingStart.Clear();
             Scheduler.Clear();
-            Input.keysDown.Clear();
             GUI.clicks.Clear();
             Application.Reset();
             Time.Reset();

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool active = true, asset, keepOnLoad;
         string _tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -30,7 +29,6 @@ namespace UnityEngine
         // A GameObject that is an asset: not in the scene, no messages, until Instantiate.
         internal static GameObject CreateAsset(string name) => new GameObject(name, true);
 
-        public GameObject gameObject => this;
         public Transform transform => components.Count > 0 ? (Transform)components[0] : null;
         public string tag { get => _tag; set => _tag = value ?? "Untagged"; }
         public int layer { get; set; }

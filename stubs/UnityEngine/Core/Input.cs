@@ -5,8 +5,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
+        // There is no keyboard: no key goes down.
+        public static bool GetKeyDown(KeyCode key) => false;
     }
 
     public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
@@ -21,7 +21,6 @@ namespace UnityEngine
     {
         internal static readonly List<string> clicks = new List<string>();
 
-        public static bool Button(Rect position, string text) => Button(position, text, null);
         public static bool Button(Rect position, string text, GUIStyle style) => clicks.Remove(text);
     }
 }

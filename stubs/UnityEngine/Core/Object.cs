@@ -43,7 +43,6 @@ namespace UnityEngine
         }
         public static void DestroyObject(Object obj) => Destroy(obj, 0f);
         public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Lifecycle.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -51,9 +50,7 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, false, default, default);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, false, default, default);
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original);
 
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -78,7 +75,7 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly engine = typeof(Object).Assembly;
 
-        internal static Object Instantiate(Object original, bool place, Vector3 pos, Quaternion rot)
+        internal static Object Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -91,8 +88,8 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var copy = CopyTree(srcGo, null, map);
             copy.name = srcGo.name + " (Clone)";
-            copy.transform.lp = place ? pos : srcGo.transform.position;
-            copy.transform.lr = place ? rot : srcGo.transform.rotation;
+            copy.transform.lp = srcGo.transform.position;
+            copy.transform.lr = srcGo.transform.rotation;
             foreach (var kv in map)
                 if (kv.Key is Component sc && !(sc is Transform))
                     CopyFields(sc, kv.Value, map);

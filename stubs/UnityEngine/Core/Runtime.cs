@@ -7,18 +7,15 @@ namespace UnityEngine
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             time += deltaTime;
             timeSinceLevelLoad += deltaTime;
         }
@@ -26,14 +23,11 @@ namespace UnityEngine
         internal static void Reset()
         {
             frameCount = 0;
-            deltaTime = unscaledDeltaTime = time = timeSinceLevelLoad = 0f;
-            timeScale = 1f;
+            deltaTime = time = timeSinceLevelLoad = 0f;
         }
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -46,7 +40,6 @@ namespace UnityEngine
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "engine-standin", "persistent");
         public static string streamingAssetsPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "engine-standin", "StreamingAssets");
         public static string version { get; internal set; } = "1.0";
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
@@ -93,12 +86,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(message, LogType.Log);
-        public static void Log(object message, Object context) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
-        public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
         public static void LogWarningFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
-        public static void LogError(object message, Object context) => Write(message, LogType.Error);
         public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 

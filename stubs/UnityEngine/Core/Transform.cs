@@ -1,11 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): Transform and RectTransform (hierarchy and placement).
-using System.Collections;
-
 namespace UnityEngine
 {
     public enum Space { World = 0, Self = 1 }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 lp;
         internal Quaternion lr = Quaternion.identity;
@@ -23,7 +21,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { set => lr = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -35,7 +33,7 @@ namespace UnityEngine
             get => _parent == null ? lr : _parent.rotation * lr;
             set => lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls);
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
@@ -52,12 +50,9 @@ namespace UnityEngine
         }
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo) =>
             position += relativeTo == Space.World ? translation : rotation * translation;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
         public void Rotate(Vector3 eulers, Space relativeTo) => Turn(Quaternion.Euler(eulers), relativeTo);
         public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
@@ -80,7 +75,6 @@ namespace UnityEngine
         public Transform root => _parent == null ? this : _parent.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         internal bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t._parent)

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): TextAsset. Plain replacement holding the bytes of a bundle entry.
-using System.Text;
-
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -14,6 +12,5 @@ namespace UnityEngine
         }
 
         public byte[] bytes { get { return data; } }
-        public string text { get { return Encoding.UTF8.GetString(data); } }
     }
 }

@@ -17,24 +17,10 @@ namespace UnityEngine
     {
         readonly List<Keyframe> k = new List<Keyframe>();
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => k.ToArray();
-            set { k.Clear(); if (value != null) k.AddRange(value); k.Sort((a, b) => a.time.CompareTo(b.time)); }
-        }
-        public int length => k.Count;
-        public Keyframe this[int i] => k[i];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            if (k.Exists(e => e.time == key.time)) return -1;
-            int i = k.FindIndex(e => e.time > key.time);
-            if (i < 0) i = k.Count;
-            k.Insert(i, key);
-            return i;
+            if (keys != null) k.AddRange(keys);
+            k.Sort((a, b) => a.time.CompareTo(b.time));
         }
 
         public float Evaluate(float t)

@@ -65,7 +65,6 @@ namespace UnityEngine
             m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
             return m;
         }
-        public static Matrix4x4 Scale(Vector3 s) => new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1f };
 
         public static Matrix4x4 Perspective(float fov, float aspect, float near, float far)
         {

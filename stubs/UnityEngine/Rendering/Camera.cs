@@ -3,24 +3,17 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        float? fixedAspect;
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public DepthTextureMode depthTextureMode { get; set; }
         public RenderTexture targetTexture { get; set; }
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
-        public float aspect
-        {
-            get => fixedAspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f);
-            set => fixedAspect = value;
-        }
+        public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
 
         // The first enabled camera tagged "MainCamera" on an active object.
         public static Camera main =>
@@ -81,9 +74,7 @@ namespace UnityEngine
             depth = other.depth;
             cullingMask = other.cullingMask;
             clearFlags = other.clearFlags;
-            depthTextureMode = other.depthTextureMode;
             targetTexture = other.targetTexture;
-            fixedAspect = other.fixedAspect;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
             gameObject.layer = other.gameObject.layer;

@@ -1,39 +1,23 @@
 // Stand-in for the Unity engine (UnityEngine): particles, animation, lights, terrain, quality and lightmap settings, light probes. Values only.
 namespace UnityEngine
 {
-    // Adding one adds its renderer, as in the engine. isPlaying follows playOnAwake until Play or Stop is called.
+    // Adding one adds its renderer, as in the engine. isPlaying follows playOnAwake.
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component
     {
-        int state;   // 0 untouched, 1 playing, 2 stopped
-
         public float duration { get; set; } = 5f;
         public float startLifetime { get; set; } = 5f;
-        public bool loop { get; set; } = true;
         public bool playOnAwake { get; set; } = true;
         public bool enableEmission { get; set; } = true;
-        public bool isPlaying => state == 1 || (state == 0 && playOnAwake && gameObject.activeInHierarchy);
-
-        public void Play() => state = 1;
-        public void Stop() => state = 2;
+        public bool isPlaying => playOnAwake && gameObject.activeInHierarchy;
     }
 
-    // isPlaying follows playAutomatically (with a clip) until Play or Stop is called.
+    // isPlaying follows playAutomatically (with a clip).
     public sealed class Animation : Behaviour
     {
-        int state;
-
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
-        public bool isPlaying => clip != null && (state == 1 || (state == 0 && playAutomatically && isActiveAndEnabled));
-
-        public bool Play()
-        {
-            if (clip == null) return false;
-            state = 1;
-            return true;
-        }
-        public void Stop() => state = 2;
+        public bool isPlaying => clip != null && playAutomatically && isActiveAndEnabled;
     }
 
     public sealed class AnimationClip : Object
@@ -88,6 +72,5 @@ namespace UnityEngine
         public Vector3[] positions { get; set; } = new Vector3[0];
         // 27 floats a probe (9 SH terms × RGB); as in Unity, reading and writing copy the array.
         public float[] coefficients { get => (float[])_coefficients.Clone(); set => _coefficients = (float[])value.Clone(); }
-        public int count => positions.Length;
     }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    [Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
     public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
     public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }

@@ -65,7 +65,6 @@ namespace UnityEngine
         public void SetTextureScale(string name, Vector2 value) => scales[name] = value;
         public Vector2 GetTextureScale(string name) => scales.TryGetValue(name, out var v) ? v : Vector2.one;
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
@@ -89,7 +88,6 @@ namespace UnityEngine
         static readonly Dictionary<string, float> gFloats = new Dictionary<string, float>();
         static readonly Dictionary<string, Vector4> gVectors = new Dictionary<string, Vector4>();
         static readonly Dictionary<string, Texture> gTextures = new Dictionary<string, Texture>();
-        static readonly HashSet<string> gKeywords = new HashSet<string>();
 
         Shader(string name) { this.name = name; }
 
@@ -113,17 +111,12 @@ namespace UnityEngine
         public static void SetGlobalTexture(string name, Texture value) => gTextures[name] = value;
         public static Texture GetGlobalTexture(string name) => gTextures.TryGetValue(name, out var v) ? v : null;
 
-        public static void EnableKeyword(string keyword) => gKeywords.Add(keyword);
-        public static void DisableKeyword(string keyword) => gKeywords.Remove(keyword);
-        public static bool IsKeywordEnabled(string keyword) => gKeywords.Contains(keyword);
-
         internal static void ResetState()
         {
             shaders.Clear();
             gFloats.Clear();
             gVectors.Clear();
             gTextures.Clear();
-            gKeywords.Clear();
             globalMaximumLOD = -1;
         }
     }

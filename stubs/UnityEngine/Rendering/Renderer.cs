@@ -28,7 +28,7 @@ namespace UnityEngine
         }
 
         // The first use makes a copy of the shared material for this renderer alone, named "<name> (Instance)".
-        public Material material { get => Instance(0); set => sharedMaterial = value; }
+        public Material material => Instance(0);
 
         public Material[] materials
         {
@@ -38,7 +38,6 @@ namespace UnityEngine
                 for (int i = 0; i < a.Length; i++) a[i] = Instance(i);
                 return a;
             }
-            set => sharedMaterials = value;
         }
 
         Material Instance(int i)
@@ -53,7 +52,7 @@ namespace UnityEngine
             return m;
         }
 
-        internal virtual Mesh LocalMesh() => GetComponent<MeshFilter>()?.sharedMesh;
+        Mesh LocalMesh() => GetComponent<MeshFilter>()?.sharedMesh;
 
         // The world-space box around the mesh's bounds (a point at the object's position without a mesh).
         public Bounds bounds
@@ -78,11 +77,7 @@ namespace UnityEngine
     public class ParticleRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-        internal override Mesh LocalMesh() => sharedMesh;
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public sealed class MeshFilter : Component
     {
@@ -92,7 +87,6 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         Vector3[] verts = new Vector3[0];
-        Vector3[] norms = new Vector3[0];
         Vector2[] uvs = new Vector2[0];
         int[] tris = new int[0];
 
@@ -107,7 +101,6 @@ namespace UnityEngine
                 RecalculateBounds();
             }
         }
-        public Vector3[] normals { get => Copy(norms); set => norms = Copy(value); }
         public Vector2[] uv { get => Copy(uvs); set => uvs = Copy(value); }
         public int[] triangles
         {
@@ -137,20 +130,10 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        public void Clear()
-        {
-            verts = new Vector3[0];
-            norms = new Vector3[0];
-            uvs = new Vector2[0];
-            tris = new int[0];
-            bounds = default;
-        }
-
         internal override Object CloneObject()
         {
             var m = (Mesh)base.CloneObject();
             m.verts = Copy(verts);
-            m.norms = Copy(norms);
             m.uvs = Copy(uvs);
             m.tris = Copy(tris);
             return m;

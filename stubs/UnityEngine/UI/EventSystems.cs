@@ -3,15 +3,10 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive()
-        {
-            return enabled && gameObject.activeInHierarchy;
-        }
     }
 
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
     }
 
     public class BaseEventData

@@ -17,10 +17,6 @@ namespace UnityEngine.UI
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
-    public class Image : Graphic
-    {
-    }
-
     public class RawImage : Graphic
     {
         [SerializeField]
