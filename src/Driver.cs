@@ -361,6 +361,12 @@ public class Driver : MonoBehaviour
                         ApmSimpleLogger.Error(1002, errorInfo);
 
                         SimpleLogger.instance.Error(errorInfo);
+                        SDKProxy.instance.showConfirm("提示"
+                            , "写入版本文件失败，请检查存储空间并重试(1002)"
+                            , "重试"
+                            , "退出"
+                            , onUpdateDriverVersionFile
+                            , SDKProxy.instance.exit);
                     }
                     
                 },

@@ -23,5 +23,10 @@ public class GrowingBranch : MonoBehaviour
 		renderer.material.SetFloat("_AlphaReduce", 1 - m_visualRange);
 		renderer.material.SetFloat("_RangeScale", 1 / m_visualRange);
 	}
+	void OnDestroy()
+	{
+		Renderer renderer = GetComponent<Renderer>();
+		if (renderer != null) Destroy(renderer.material);
+	}
 
 }

@@ -22,7 +22,8 @@ public class ParticleSystemScale : MonoBehaviour {
         // 判断父物体强制缩放值的变化
         if( null != this.myParent && this.parentLossyScale != myParent.transform.lossyScale) {
             this.parentLossyScale = myParent.transform.lossyScale;              // 记录新值
-            this.transform.localScale = this.parentLossyScale;                  // 更新本地值
+            this.transform.localScale = new Vector3(this.initialeScale.x * this.parentLossyScale.x,     // 更新本地值（考虑自身缩放）
+                this.initialeScale.y * this.parentLossyScale.y, this.initialeScale.z * this.parentLossyScale.z);
         }
     }
 	

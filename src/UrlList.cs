@@ -38,7 +38,7 @@ public class UrlList
         Dictionary<string, string> perVersionConfigInfos = new Dictionary<string, string>();
         if (!string.IsNullOrEmpty(configContent))
         {
-            string[] lines = configContent.Split('\n');
+            string[] lines = configContent.Split('\r', '\n');
             foreach (var line in lines)
             {
                 if (string.IsNullOrEmpty(line))

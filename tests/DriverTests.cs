@@ -247,6 +247,27 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
+    public void D9_VersionFileNotWritten_ConfirmFirstButtonDownloadsAgain()
+    {
+        Write(dataDir + "/persistent/driver_conf", Encoding.UTF8.GetBytes("{\"lastVersionName\":\"1.0\"}"));
+        Directory.CreateDirectory(Res("DriverVersion.txt"));   // the file cannot be written
+        Console.SetIn(new Answer(() => { Directory.Delete(Res("DriverVersion.txt")); return "1"; }));
+        Assert.True(Run());
+        Assert.Equal(new[] { "1002" }, Confirms());
+        Assert.Equal(2, server.Requests.Count(p => p == "/v1/res/DriverVersion.txt"));
+    }
+
+    [Fact]
+    public void D9_Downloader_NoRetry_OneAttemptThenFailure()
+    {
+        server.Broken["/config.txt"] = true;
+        string failed = null;
+        new Task(Downloader.instance.DownloadFile(server.Url + "/config.txt", false, www => { }, (url, error) => failed = url, null, 3f, 0));
+        Assert.True(EngineHost.RunUntil(() => failed != null, 5f));
+        Assert.Equal(new[] { "/config.txt" }, server.Requests);
+    }
+
+    [Fact]
     public void D9_DllLoadFailure_RetryThenSecondButtonQuits()
     {
         Console.SetIn(new StringReader("1\n"));

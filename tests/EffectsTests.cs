@@ -189,13 +189,19 @@ public class EffectsTests : SceneTest
         a.uvAnimationTileX = 4; a.uvAnimationTileY = 2; a.frameMax = 8; a.framesPerSecond = 10;
         var tex = new Texture2D(8, 8);
         var anim = Inactive("uvAnim");
-        var animMat = Renderer<MeshRenderer>(anim).sharedMaterial;
+        var shared = Mat();
+        Renderer<MeshRenderer>(anim, shared);
+        var other = Inactive("uvAnim2");                      // a second one on the same material, started later
+        Renderer<MeshRenderer>(other, shared);
+        var t2 = other.AddComponent<TextureUVAnimation>();
+        t2.mTex = tex; t2.mTilingsX = 2; t2.mTilingsY = 2; t2.changeInterval = 0.1f; t2.mStartTime = 0.3f;
         var t = anim.AddComponent<TextureUVAnimation>();
         t.mTex = tex; t.mTilingsX = 2; t.mTilingsY = 2; t.changeInterval = 0.1f;
         var scroll = Inactive("scroll");
         var scrollR = Renderer<MeshRenderer>(scroll);
         scroll.AddComponent<ScrollBehaviour>().uvAnimationRate = new Vector2(1f, 0.5f);
-        foreach (var go in new[] { sheet, anim, scroll }) go.SetActive(true);
+        foreach (var go in new[] { sheet, anim, scroll, other }) go.SetActive(true);
+        var animMat = anim.GetComponent<MeshRenderer>().material;
 
         Assert.False(anim.GetComponent<MeshRenderer>().enabled);   // hidden until the start time
         Frames(1, 0.1f);
@@ -207,6 +213,9 @@ public class EffectsTests : SceneTest
         Assert.Same(tex, animMat.mainTexture);
         Near(new Vector2(0.5f, 0.5f), animMat.GetTextureScale("_MainTex"));
         Near(new Vector2(0.5f, 0.5f), animMat.GetTextureOffset("_MainTex"));            // frame 1 of 2x2
+        Near(new Vector2(0f, 0.5f), other.GetComponent<MeshRenderer>().material.GetTextureOffset("_MainTex"));   // still frame 0
+        Near(Vector2.zero, shared.GetTextureOffset("_MainTex"));
+        Assert.NotSame(tex, shared.mainTexture);
         Frames(2, 0.1f);
         Near(new Vector2(0.5f, 0f), sheetR.material.GetTextureOffset("_MainTex"));      // frame 6: column 2, row 1
         Near(new Vector2(0.6f, 0.3f), scrollR.materials[0].GetTextureOffset("_MainTex"));
@@ -416,8 +425,13 @@ public class EffectsTests : SceneTest
         var go = Inactive("ps", parent.transform);
         go.AddComponent<ParticleSystemScale>();
         go.SetActive(true);
+        var half = Inactive("half", parent.transform);
+        half.transform.localScale = Vector3.one * 0.5f;
+        half.AddComponent<ParticleSystemScale>();
+        half.SetActive(true);
         Frames(1);
         Near(new Vector3(2, 2, 2), go.transform.localScale);
+        Near(Vector3.one, half.transform.localScale);   // its own scale counts
         parent.transform.localScale = new Vector3(3, 1, 3);
         Frames(1);
         Near(new Vector3(3, 1, 3), go.transform.localScale);

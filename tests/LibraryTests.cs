@@ -15,7 +15,11 @@ public class LibraryTests : SceneTest
     // SimpleLogger.instance opened its log file and registered its log callback at its first use, under the data path
     // of whichever test came first; EngineHost.Reset has cleared that callback since. Its private constructor is that
     // first use: run it here, under this test's persistentDataPath.
-    static SimpleLogger NewLogger() => (SimpleLogger)Activator.CreateInstance(typeof(SimpleLogger), true);
+    static SimpleLogger NewLogger()
+    {
+        _ = SimpleLogger.instance;   // the shared logger first: made later, on its first use, its callback would replace this one's
+        return (SimpleLogger)Activator.CreateInstance(typeof(SimpleLogger), true);
+    }
 
     string LogText()
     {
@@ -61,6 +65,25 @@ public class LibraryTests : SceneTest
         Assert.Contains(" [SYS_EXCEPT]: InvalidOperationException: boom", text);
         Assert.Contains(" [ERROR]: System.FormatException", text);
         foreach (var filtered in new[] { "info-x", "error-x", "debug-y", "error-y" }) Assert.DoesNotContain(filtered, text);
+    }
+
+    [Fact]
+    public void L1_SimpleLogger_NoLogFileOrDiskFull_LoggingGoesOn()
+    {
+        string logDir = Application.persistentDataPath + "/log";
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllText(logDir, "");   // log/ cannot be made
+        var log = NewLogger();
+        var seen = EngineLog();
+        log.Info("still here");
+        Assert.Contains(seen, m => m.StartsWith(SimpleLogger.CustomLogFlag) && m.Contains("still here"));
+
+        File.Delete(logDir);
+        Directory.CreateDirectory(logDir);
+        File.CreateSymbolicLink(logDir + "/log_driver.txt", "/dev/full");
+        log = NewLogger();
+        log.Info("no room");   // the write fails: its error goes to the engine's log, not back into the file
+        log.Warning("still no room");
     }
 
     [Fact]
@@ -233,10 +256,10 @@ public class LibraryTests : SceneTest
     {
         string md5OfA = MD5Hash.Get("a").ToUpperInvariant();
         var mgr = VersionMgr("a.ab," + md5OfA + ",1,1\r\n\r\nnocomma\r\nb.ab,x,2\r\nc.ab,x,big,3\r\nd,x,1,1,1\r\n"
-            + "e.ab,EEEE,5,1\r\ne.ab,ffff,6,1", "");
+            + "e.ab,EEEE,5,1\r\nf.ab,x,1,\r\ng.ab,x,1,svn\r\ne.ab,ffff,6,1", "");
         Assert.Equal(new[] { "a.ab", "e.ab" }, ToUpdate(mgr, out int size)); // an empty local list: all of them
         Assert.Equal(7, size); // a repeated path keeps its last line
-        Assert.False(mgr.IsNeedToUpdate("b.ab") || mgr.IsNeedToUpdate("c.ab") || mgr.IsNeedToUpdate("nocomma"));
+        Assert.False(mgr.IsNeedToUpdate("b.ab") || mgr.IsNeedToUpdate("c.ab") || mgr.IsNeedToUpdate("nocomma") || mgr.IsNeedToUpdate("f.ab") || mgr.IsNeedToUpdate("g.ab"));
         Assert.True(mgr.IsTheSameVersionWithServer("a.ab", DriverVersionEntry.GenVersion(Encoding.UTF8.GetBytes("a"))));
         Assert.True(mgr.IsTheSameVersionWithServer("e.ab", "FFFF"));
         Assert.False(mgr.IsTheSameVersionWithServer("e.ab", "EEEE"));

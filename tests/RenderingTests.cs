@@ -24,6 +24,7 @@ public class RenderingTests : SceneTest
     {
         FakePointLightSettings.bRealLight = false;
         NormalDepthRenderPassSettings.AllowNormalDepthTotalCount = 100;
+        DistortionRenderPassSettings.UseVersion = 0;
     }
 
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -194,6 +195,7 @@ public class RenderingTests : SceneTest
         Frames(2);
         var tex = Shader.GetGlobalTexture("_GlobalNormalDepthTex");
         Assert.Equal((320, 180), (tex.width, tex.height));
+        Assert.NotSame(tex, RenderTexture.GetTemporary(320, 180, 16, RenderTextureFormat.ARGB32));   // still held for the shaders that read it
         Near(new Vector4(0.3f, 18f, 17.7f, 1f / 17.7f), Shader.GetGlobalVector("_NormalDepthCameraParams"));
         NormalDepthRenderPass.DisableNormalDepthRenderPassFor(cam);
         Assert.True(nd.Initialized);
@@ -410,6 +412,16 @@ public class RenderingTests : SceneTest
         Assert.Equal(flags, string.Concat(new[] { bHasPostEffect, bHasBloom, bHasDof, bHasRadialBlur, bHasScreenDistortion, bShadow, bHasDistortEffect }.Select(b => b ? '1' : '0')));
     }
 
+    [Fact]
+    public void R10_GameQualitySettings_FirstSetQualityAppliesTheDefaultLevel()
+    {
+        typeof(GameQualitySettings).GetField("bInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);   // a new start
+        Quality = QUALITYLEVEL.QL_ULTRA;
+        Shader.globalMaximumLOD = 100;
+        SetQuality(QUALITYLEVEL.QL_ULTRA);
+        Assert.Equal((300, 8f), (Shader.globalMaximumLOD, QualitySettings.shadowDistance));
+    }
+
     static Transform Animate(SimpleAnimate.SimpleAnimateType type, Vector3 speed)
     {
         var go = Inactive(type.ToString());
@@ -508,9 +520,42 @@ public class RenderingTests : SceneTest
         Assert.True(rtt.Initialized);
         Assert.Equal(layer, rtt.RTCameraLayerMask & layer);
         Assert.Equal(0, cam.cullingMask);
+        DistortionRenderPass.DisableDistortionRenderPassFor(cam);   // once more: no distortion pass is left to count down
+        Assert.Null(cam.GetComponent<RenderPassPipeline>().GetRenderPass(RenderPassID.RPID_DISTORTION));
+        Assert.Equal(1, rtt._RenderToTextureRefCount);
+        Assert.True(rtt.Initialized);
         bloom.enabled = false;
         Assert.False(rtt.Initialized);
         Assert.Equal(-1, cam.cullingMask);
+    }
+
+    [Fact]
+    public void RenderPasses_SecondCameraUsesTheResidentPassCameras()
+    {
+        var cam = StartGame();
+        var second = new GameObject("Second").AddComponent<Camera>();
+        foreach (var c in new[] { cam, second })
+        {
+            Assert.True(DistortionRenderPass.EnableDistortionRenderPassFor(c));
+            Assert.True(NormalDepthRenderPass.EnableNormalDepthRenderPassFor(c));
+        }
+        Frames(2);
+        Assert.Same(GameObject.Find("DistortCamera").GetComponent<Camera>(), Pass<DistortionRenderPass>(second, RenderPassID.RPID_DISTORTION).RTCamera);
+        Assert.Same(GameObject.Find("NormalDepthCamera").GetComponent<Camera>(), Pass<NormalDepthRenderPass>(second, RenderPassID.RPID_NORMALDEPTH).RTCamera);
+    }
+
+    [Fact]
+    public void DistortionRenderPass_Version1_DownscaledTextureHeldUntilTheNextFrame()
+    {
+        DistortionRenderPassSettings.UseVersion = 1;
+        var cam = StartGame();
+        Assert.True(DistortionRenderPass.EnableDistortionRenderPassFor(cam));
+        Frames(2);
+        var tex = (RenderTexture)Shader.GetGlobalTexture("_DistortionTexture");
+        Assert.Equal((320, 180), (tex.width, tex.height));
+        Assert.NotSame(tex, RenderTexture.GetTemporary(320, 180, 0, tex.format));
+        DistortionRenderPass.DisableDistortionRenderPassFor(cam);
+        Assert.Same(tex, RenderTexture.GetTemporary(320, 180, 0, tex.format));   // back in the pool, not destroyed
     }
 
     [Fact]

@@ -590,14 +590,14 @@ namespace Game.PerformanceProfiler
 
             public void Update()
             {
-                uUsedHeapSizeMax = (uint)UnityEngine.Mathf.Max(uUsedHeapSizeMax, Profiler.usedHeapSize);
-                uUsedHeapSizeMin = (uint)UnityEngine.Mathf.Min(uUsedHeapSizeMin, Profiler.usedHeapSize);
+                uUsedHeapSizeMax = Math.Max(uUsedHeapSizeMax, Profiler.usedHeapSize);
+                uUsedHeapSizeMin = Math.Min(uUsedHeapSizeMin, Profiler.usedHeapSize);
 
-                uMonoUsedSizeMax = (uint)UnityEngine.Mathf.Max(uMonoUsedSizeMax, Profiler.GetMonoUsedSize());
-                uMonoUsedSizeMin = (uint)UnityEngine.Mathf.Min(uMonoUsedSizeMin, Profiler.GetMonoUsedSize());
+                uMonoUsedSizeMax = Math.Max(uMonoUsedSizeMax, Profiler.GetMonoUsedSize());
+                uMonoUsedSizeMin = Math.Min(uMonoUsedSizeMin, Profiler.GetMonoUsedSize());
 
-                uMonoHeapSizeMax = (uint)UnityEngine.Mathf.Max(uMonoHeapSizeMax, Profiler.GetMonoHeapSize());
-                uMonoHeapSizeMin = (uint)UnityEngine.Mathf.Min(uMonoHeapSizeMin, Profiler.GetMonoHeapSize());
+                uMonoHeapSizeMax = Math.Max(uMonoHeapSizeMax, Profiler.GetMonoHeapSize());
+                uMonoHeapSizeMin = Math.Min(uMonoHeapSizeMin, Profiler.GetMonoHeapSize());
 
                 uTotalAllocatedMem = UnityEngine.Profiler.GetTotalAllocatedMemory();
                 uTotalReservedMem = UnityEngine.Profiler.GetTotalReservedMemory();

@@ -113,7 +113,16 @@ namespace Plugins.UpdateSys
 
             // The last field of a CRLF line ends in a space, because the loader turns '\r' into '
             // '; int.Parse accepts surrounding whitespace, so it still parses.
-            int svnVersion = int.Parse(splits[3]);
+            int svnVersion;
+            try
+            {
+                svnVersion = int.Parse(splits[3]);
+            }
+            catch (Exception)
+            {
+                SimpleLogger.instance.Error("非法的版本信息字符串（svn版本号格式出错{0})", str);
+                return null;
+            }
 
             var ret = new DriverVersionEntry(filePath, fileVer, byteSize, svnVersion);
             return ret;

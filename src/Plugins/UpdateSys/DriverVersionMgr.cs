@@ -46,7 +46,7 @@ namespace Plugins.UpdateSys
         /// <summary>
         /// Used only when writing the local list back to disk.
         /// </summary>
-        private static System.Text.Encoding _versionFileEncoding = System.Text.Encoding.ASCII;
+        private static System.Text.Encoding _versionFileEncoding = System.Text.Encoding.UTF8;
         public string localDriverVerFilePath
         {
             get

@@ -49,7 +49,7 @@ namespace Plugins.Utils
         /// <param name="retryTimes">下载失败的重试次数，为0表示不重试</param>
         public IEnumerator DownloadFile(string url, bool isAppendRandomVer, Action<WWW> onDownloaded, Action<string, string> onDownloadFailed, Action<float> onDownloadProgress, float timeOut, int retryTimes)
         {
-            for (int retryTime = 0; retryTime < retryTimes; retryTime++)
+            for (int retryTime = 0; retryTime <= retryTimes; retryTime++)
             {
                 //把url中的空格替换成%20
                 string realUrl = Uri.EscapeUriString(url);
@@ -114,10 +114,11 @@ namespace Plugins.Utils
                 else
                 {
                     SimpleLogger.instance.Error(@"第{0}次下载: 下载文件失败，url：{1}，错误信息：{2}", retryTime + 1, realUrl, www.error);
-                    if (retryTime >= retryTimes - 1 && onDownloadFailed != null)
+                    if (retryTime >= retryTimes && onDownloadFailed != null)
                     {
                         onDownloadFailed(realUrl, www.error);
                     }
+                    www.Dispose();
                 }
             }
             yield return true;

@@ -207,6 +207,7 @@ namespace Plugins.Utils
         {
             var logDir = string.Format("{0}/log", Application.persistentDataPath);
             var path = string.Format("{0}/log_driver.txt", logDir);
+            _writeHandler = Write;
             try
             {
                 if (!Directory.Exists(logDir))
@@ -215,7 +216,6 @@ namespace Plugins.Utils
                 }
                 _fs = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
                 _sw = new StreamWriter(_fs);
-                _writeHandler = Write;
             }
             catch(Exception e)
             {
@@ -262,7 +262,7 @@ namespace Plugins.Utils
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError(e.Message);
+                    Debug.LogError(SimpleLogger.CustomLogFlag + e.Message);
                 }
             }
         }

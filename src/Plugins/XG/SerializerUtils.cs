@@ -39,10 +39,11 @@ namespace Plugins.XG
                 return;
             }
             try {
-                FileStream fs = new FileStream(savePath, FileMode.Create);
-                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                formatter.Serialize(fs, obj);
-                fs.Close();
+                using (FileStream fs = new FileStream(savePath, FileMode.Create)) {
+                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    formatter.Serialize(fs, obj);
+                    fs.Close();
+                }
 
                 SimpleLogger.instance.Info("序列化对象成功，保存路径：{0}", savePath);
             } catch (Exception ex) {

@@ -92,19 +92,16 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
-        [ThreadStatic] static bool inCallback;
-
         static void Write(object message, LogType type, string stack = null)
         {
             var text = message == null ? "Null" : message.ToString();
             if (type == LogType.Log) Console.WriteLine(text);
             else Console.Error.WriteLine(type + ": " + text);
             var cb = Application.logCallback;
-            if (cb == null || inCallback) return;
-            inCallback = true;
+            if (cb == null) return;
+            // As in the engine, a log written by the handler reaches the handler again.
             try { cb(text, stack ?? (type == LogType.Log ? "" : new StackTrace(2, false).ToString()), type); }
             catch (Exception e) { Console.Error.WriteLine("Exception in log callback: " + e); }
-            finally { inCallback = false; }
         }
     }
 

@@ -47,7 +47,7 @@ namespace Game.Extend.Effect {
 
             Renderer r = GetComponent<Renderer>();
 
-            int time = System.Convert.ToInt32((Time.time - _beginTime) * framesPerSecond);
+            int time = (int)((Time.time - _beginTime) * framesPerSecond);
             if (time >= frameMax && isPlayOnce)
             {
                 r.material.SetTextureScale ("_MainTex", new Vector2(0.0f, 0.0f));	// 超出不显示

@@ -1,6 +1,6 @@
 /*
  * Plays a sprite-sheet animation by stepping the material's main texture through an mTilingsX by
- * mTilingsY grid of frames. Awake takes the shared material, sets frame 0 and hides the renderer.
+ * mTilingsY grid of frames. Awake takes the renderer's own material, sets frame 0 and hides the renderer.
  * The Start coroutine waits mStartTime, shows the renderer with mTex, then moves to the next frame
  * every changeInterval seconds. A negative LoopTimes cycles forever. Otherwise it counts full
  * passes over the grid, and after LoopTimes passes it destroys the object when isDestroyMyself is
@@ -39,12 +39,13 @@ namespace Game.Extend.Effect
         void Awake()
         {
             mMR = GetComponent<MeshRenderer>();
-            mMat = mMR.sharedMaterial;
+            mMat = mMR.material;
 
             if (mMat == null)
             {
                 Debug.LogError("mMat == null fatal error !!!");
                 enabled = false;
+                return;
             }
             SetTilingTex(0);
 

@@ -115,12 +115,12 @@ public class DistortionRenderPass : RenderPass
 	{
 		int lWidth = _rttRenderPass.RTOutput.width / 4;
 		int lHeight = _rttRenderPass.RTOutput.height / 4;
+		if (_RTOutput != null) RenderTexture.ReleaseTemporary(_RTOutput);	// 上一帧的纹理，本帧不再采样
 		_RTOutput = RenderTexture.GetTemporary(lWidth, lHeight, 0, _rttRenderPass.RTOutput.format);
 		_RTOutput.filterMode = FilterMode.Bilinear;  // 下采样消除锯齿，用不用对不一样
 		const int lShadeIndex = 0;
 		Graphics.Blit(_rttRenderPass.RTOutput, _RTOutput, RenderPass.g_BlitMaterial, lShadeIndex);
 		Shader.SetGlobalTexture("_DistortionTexture", _RTOutput);	// 设置扭曲输入纹理		
-		RenderTexture.ReleaseTemporary(_RTOutput);
 	}
 
 	#region RenderPass Creator & Destory
@@ -144,6 +144,8 @@ public class DistortionRenderPass : RenderPass
 				_RTCamera.nearClipPlane = _HostCamera.nearClipPlane;
 				_RTCamera.farClipPlane = _HostCamera.farClipPlane;
 			}		
+			else
+				_RTCamera = renderGO.GetComponent<Camera>();
 		}
 		_RTCamera.gameObject.SetActive(true);
 		if (DistortionRenderPassSettings.UseVersion == 0 && _distortGO == null)
@@ -169,10 +171,16 @@ public class DistortionRenderPass : RenderPass
 	protected override bool DestroyCameraRT()
 	{
 		if (_RTCamera != null) _RTCamera.gameObject.SetActive(false);
-		if (_distortGO != null) GameObject.DestroyImmediate(_distortGO);
+		if (_distortGO != null)
+		{
+			GameObject.DestroyImmediate(_distortGO.GetComponent<MeshFilter>().sharedMesh);
+			GameObject.DestroyImmediate(_distortGO.GetComponent<MeshRenderer>().sharedMaterial);
+			GameObject.DestroyImmediate(_distortGO);
+		}
 		if(_RTOutput != null)
 		{
-			GameObject.DestroyImmediate(_RTOutput);
+			if (DistortionRenderPassSettings.UseVersion == 1) RenderTexture.ReleaseTemporary(_RTOutput);
+			else GameObject.DestroyImmediate(_RTOutput);
 			_RTOutput = null;
 		}
 		return true;

@@ -87,7 +87,7 @@ namespace Game.Shading.Runtime
 
             Vector3 center = bounds.center;
             Vector3 extents = bounds.extents;
-            int mainAxis = extents.x > extents.y ? (extents.x > extents.z ? 0 : (extents.y > extents.z ? 1 : 2)) : 1;
+            int mainAxis = extents.x > extents.y ? (extents.x > extents.z ? 0 : (extents.y > extents.z ? 1 : 2)) : (extents.y > extents.z ? 1 : 2);
             Vector3 quadAxis = mainAxis == 0 ? Vector3.right : (mainAxis == 1 ? Vector3.up : Vector3.forward);
             Vector3 sAxis = mainAxis == 0 ? Vector3.up : (mainAxis == 1 ? Vector3.forward : Vector3.right);
             Vector3 tAxis = mainAxis == 0 ? Vector3.forward : (mainAxis == 1 ? Vector3.right : Vector3.up);

@@ -5,6 +5,7 @@ namespace Game.Shading.Runtime
     public class FrustumCullingProxy : MonoBehaviour
     {
         GameObject proxyGO;
+        Mesh proxyMesh;
 
         // Use this for initialization
         void Start()
@@ -19,6 +20,7 @@ namespace Game.Shading.Runtime
 
         void OnDestroy()
         {
+            if (proxyMesh != null) Destroy(proxyMesh);
             proxyGO = null;
         }
 
@@ -32,6 +34,7 @@ namespace Game.Shading.Runtime
                 int[] planeTris = new int[]{0,1,2};
 
                 Mesh m = new Mesh();
+                proxyMesh = m;
                 m.vertices = planeVerts;
                 m.triangles = planeTris;
 

@@ -47,9 +47,10 @@ namespace Game.Shading.Runtime
 		#region function
 		public static void SetQuality(QUALITYLEVEL lvl)
 		{
+			bool first = !bInitialized;
 			OnInitialize();
 
-			if (Quality == lvl)
+			if (Quality == lvl && !first)
 				return;
 
 			Quality = lvl;

@@ -34,6 +34,11 @@ namespace Game.Shading.Runtime
 
 		}
 
+		void OnDestroy()
+		{
+			if (mesh != null) GameObject.DestroyImmediate(mesh);
+		}
+
 
 		void createMesh()
 		{

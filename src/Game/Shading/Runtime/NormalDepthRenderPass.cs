@@ -56,6 +56,7 @@ public class NormalDepthRenderPass : RenderPass
 		if (!base.Update(frameId, ref result)) return false;
 		int width = _HostCamera.pixelWidth / NormalDepthRenderPassSettings.RTScale;
 		int height = _HostCamera.pixelHeight / NormalDepthRenderPassSettings.RTScale;
+		if (_RTOutput != null) RenderTexture.ReleaseTemporary(_RTOutput);	// 上一帧的法线深度图，本帧不再采样
 		RTOutput = RenderTexture.GetTemporary(width, height, 16, RenderTextureFormat.ARGB32);
 		_RTCamera.CopyFrom(_HostCamera);
 		_RTCamera.nearClipPlane = NormalDepthRenderPassSettings.CameraNearClip;
@@ -72,7 +73,6 @@ public class NormalDepthRenderPass : RenderPass
 		Shader.SetGlobalVector("_NormalDepthCameraParams", new Vector4(NormalDepthRenderPassSettings.CameraNearClip, NormalDepthRenderPassSettings.CameraFarClip,
 			                                                            NormalDepthRenderPassSettings.CameraFarClip - NormalDepthRenderPassSettings.CameraNearClip,
 		                                                                1.0f / ( NormalDepthRenderPassSettings.CameraFarClip - NormalDepthRenderPassSettings.CameraNearClip)));
-		RenderTexture.ReleaseTemporary(_RTOutput);
 		RenderTexture.ReleaseTemporary(lTemp);
 		return true;
 	}
@@ -92,6 +92,8 @@ public class NormalDepthRenderPass : RenderPass
 				_RTCamera = lRTCameraNode.GetComponent<Camera>();
 				_RTCamera.enabled = false;
 			}		
+			else
+				_RTCamera = lRTCameraNode.GetComponent<Camera>();
 		}
 		_RTCamera.gameObject.SetActive(true);
 		if (_normalDepthShader == null) _normalDepthShader = ShaderUtils.ShaderRuntime.loader.Find("MOGO2/Replacement/NormalDepthGeneration");
@@ -102,6 +104,8 @@ public class NormalDepthRenderPass : RenderPass
 	protected override bool DestroyCameraRT()
 	{
 		if (_RTCamera != null) _RTCamera.gameObject.SetActive(false);
+		if (_RTOutput != null) RenderTexture.ReleaseTemporary(_RTOutput);
+		_RTOutput = null;
 		return true;
 	}
 	#endregion

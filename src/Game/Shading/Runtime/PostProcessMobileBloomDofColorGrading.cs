@@ -90,17 +90,17 @@ namespace Game.Shading.Runtime
             int width = _HostCamera.pixelWidth / Mathf.Max(DownScale, 1);
             int height = _HostCamera.pixelHeight / Mathf.Max(DownScale, 1);
 
-            RenderTexture blurTarget0 = RenderTexture.GetTemporary(width / 1, height / 1, (int)_RTFormat);
+            RenderTexture blurTarget0 = RenderTexture.GetTemporary(width / 1, height / 1, 0, _RTFormat);
             blurTarget0.filterMode = FilterMode.Bilinear;
             blurTarget0.useMipMap = false;
             blurTarget0.wrapMode = TextureWrapMode.Clamp;
 
-            RenderTexture blurTarget1 = RenderTexture.GetTemporary(width / 1, height / 1, (int)_RTFormat);
+            RenderTexture blurTarget1 = RenderTexture.GetTemporary(width / 1, height / 1, 0, _RTFormat);
             blurTarget1.filterMode = FilterMode.Bilinear;
             blurTarget1.useMipMap = false;
             blurTarget1.wrapMode = TextureWrapMode.Clamp;
 
-            RenderTexture blurTarget2 = RenderTexture.GetTemporary(width / 2, height / 2, (int)_RTFormat);
+            RenderTexture blurTarget2 = RenderTexture.GetTemporary(width / 2, height / 2, 0, _RTFormat);
             blurTarget2.filterMode = FilterMode.Bilinear;
             blurTarget2.useMipMap = false;
             blurTarget2.wrapMode = TextureWrapMode.Clamp;

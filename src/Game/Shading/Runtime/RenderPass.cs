@@ -119,7 +119,7 @@ namespace Game.Shading.Runtime
                 return true;
             }
 
-            _FrameID = _FrameID + 1;
+            _FrameID = frameId;
 
             RecreateRT();
 

@@ -123,6 +123,7 @@ namespace Game.Shading.Runtime
             }
 
             _RenderPasses[(int)rpid].UnInitialize();
+            _RenderPasses.Remove((int)rpid);
         }
 
         public RenderPass  GetRenderPass(RenderPassID rpid)

@@ -209,6 +209,12 @@ namespace Game.Shading.Runtime
                 _RTOutput = null;
             }
 
+            if (_RTOutput_Other != null)
+            {
+                GameObject.DestroyImmediate(_RTOutput_Other);
+                _RTOutput_Other = null;
+            }
+
             _HostCamera.cullingMask = _hostCameraCullingMaskSaved;
 
             return true;

@@ -54,7 +54,7 @@ namespace XG.Game.Utils.Component.ForEffect {
         /// 内置回调函数：每帧更新
         /// </summary>
         void Update() {
-            if (this._done) {
+            if (this._done || !this.activeTool) {
                 return;
             }
             this._timer -= Time.deltaTime;

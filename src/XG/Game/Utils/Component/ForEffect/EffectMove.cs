@@ -10,6 +10,9 @@ namespace XG.Game.Utils.Component.ForEffect {
         /// 内置回调函数：每帧更新
         /// </summary>
         void Update() {
+            if (!this.activeTool) {
+                return;
+            }
             float dt = Time.deltaTime;
 
             this.transform.Translate(this.translationValue * dt, this.worldSpace ? Space.World : Space.Self);

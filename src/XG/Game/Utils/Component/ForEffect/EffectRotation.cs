@@ -10,6 +10,9 @@ namespace XG.Game.Utils.Component.ForEffect {
         /// 内置回调函数：每帧更新
         /// </summary>
         void Update() {
+            if (!this.activeTool) {
+                return;
+            }
             float dt = Time.deltaTime;
 
             this.transform.Rotate(dt * rotationValue.x, dt * rotationValue.y, dt * rotationValue.z, 
