@@ -521,8 +521,7 @@ public class RenderingTests : SceneTest
         Assert.Equal(layer, rtt.RTCameraLayerMask & layer);
         Assert.Equal(0, cam.cullingMask);
         DistortionRenderPass.DisableDistortionRenderPassFor(cam);   // once more: no distortion pass is left to count down
-        Assert.Null(cam.GetComponent<RenderPassPipeline>().GetRenderPass(RenderPassID.RPID_DISTORTION));
-        Assert.Equal(1, rtt._RenderToTextureRefCount);
+        Assert.Equal((1, 0), (rtt._RenderToTextureRefCount, dist._DistortionTotalCount));
         Assert.True(rtt.Initialized);
         bloom.enabled = false;
         Assert.False(rtt.Initialized);

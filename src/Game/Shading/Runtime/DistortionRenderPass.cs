@@ -43,7 +43,7 @@ public class DistortionRenderPass : RenderPass
 		RenderPassPipeline pipeline = RenderPassPipelineManager.GetPipeline(camera);
 		if (pipeline == null) return;
 		DistortionRenderPass renderPass = pipeline.GetRenderPass(RenderPassID.RPID_DISTORTION) as DistortionRenderPass;
-		if (renderPass == null) return;
+		if (renderPass == null || !renderPass.Initialized) return;
 		// 计数器为0才去释放
 		renderPass._DistortionTotalCount--;
 		if (renderPass._DistortionTotalCount == 0)

@@ -42,7 +42,7 @@ public class NormalDepthRenderPass : RenderPass
 		RenderPassPipeline pipeline = RenderPassPipelineManager.GetPipeline(camera);
 		if (pipeline == null) return;
 		NormalDepthRenderPass renderPass = pipeline.GetRenderPass(RenderPassID.RPID_NORMALDEPTH) as NormalDepthRenderPass;
-		if (renderPass == null) return;
+		if (renderPass == null || !renderPass.Initialized) return;
 		// 计数器为0才去释放
 		renderPass.NormalDepthTotalCount--;
 		if (renderPass.NormalDepthTotalCount == 0)

@@ -88,7 +88,7 @@ namespace Game.Shading.Runtime
             }
 
             PostProcessRenderPass postRP = (PostProcessRenderPass)pipeline.GetRenderPass(RenderPassID.RPID_POSTPROCESS);
-            if (postRP == null)
+            if (postRP == null || !postRP.Initialized)
             {
                 return;
             }

@@ -122,8 +122,8 @@ namespace Game.Shading.Runtime
                 return;
             }
 
+            // 保留在列表中以便再次添加时重用，未初始化的渲染过程不再参与计数
             _RenderPasses[(int)rpid].UnInitialize();
-            _RenderPasses.Remove((int)rpid);
         }
 
         public RenderPass  GetRenderPass(RenderPassID rpid)

@@ -71,7 +71,7 @@ namespace Game.Shading.Runtime
             }
 
             RenderToTextureRenderPass rttRP = (RenderToTextureRenderPass)pipeline.GetRenderPass(RenderPassID.RPID_RTT);
-            if (rttRP == null)
+            if (rttRP == null || !rttRP.Initialized)
             {
                 return;
             }
