@@ -42,7 +42,6 @@ namespace Plugins.XG
                 using (FileStream fs = new FileStream(savePath, FileMode.Create)) {
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                     formatter.Serialize(fs, obj);
-                    fs.Close();
                 }
 
                 SimpleLogger.instance.Info("序列化对象成功，保存路径：{0}", savePath);
