@@ -110,7 +110,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D1_DevFile_OverridesUrlsAndLogLevels_EmptyFileChangesNothing()
+    public void DevFile_OverridesUrlsAndLogLevels_EmptyFileChangesNothing()
     {
         File.Delete(server.Root + "/config.txt");
         Write(server.Root + "/alt/config.txt", Encoding.ASCII.GetBytes("1.0 v2\n"));
@@ -133,7 +133,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D2_LoadView_UnderUIParent_ResCopyShows92Percent()
+    public void LoadView_UnderUIParent_ResCopyShows92Percent()
     {
         Assert.True(Run());
         var view = ProgInfo().transform.parent;
@@ -147,7 +147,7 @@ public class DriverTests : SceneTest
     [InlineData("1.0 v1\nothers v2\n", "v1")]
     [InlineData("2.0 v2\nbad line x\nothers v3\n", "v3")]
     [InlineData("2.0 v2\n", "public")]
-    public void D3_ServerConfig_VersionElseOthersElsePublic(string config, string dir)
+    public void ServerConfig_VersionElseOthersElsePublic(string config, string dir)
     {
         Publish(config, dir);
         Assert.True(Run());
@@ -157,7 +157,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D4_VersionChange_NewNameClearsResAndRewritesConf()
+    public void VersionChange_NewNameClearsResAndRewritesConf()
     {
         Write(dataDir + "/persistent/driver_conf", Encoding.UTF8.GetBytes("{\"lastVersionName\":\"1.0\"}"));
         Write(Res("mark"), new byte[1]);
@@ -171,7 +171,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D5_VersionLists_LocalFromStreamingAssets_ServerListDownloaded()
+    public void VersionLists_LocalFromStreamingAssets_ServerListDownloaded()
     {
         File.AppendAllText(dataDir + "/StreamingAssets/DriverVersion.txt", "\nshipped.txt,0123,4,1");
         Assert.True(Run());
@@ -180,7 +180,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D6_ResourceUpdate_FetchesChangedFiles_SecondRunNothing()
+    public void ResourceUpdate_FetchesChangedFiles_SecondRunNothing()
     {
         var progress = new List<float>();
         driver = DriverScene.Load(false, true);
@@ -197,7 +197,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D6_SizeMismatch_WarnsAndProceeds()
+    public void SizeMismatch_WarnsAndProceeds()
     {
         var list = server.Root + "/v1/res/DriverVersion.txt";
         File.WriteAllText(list, Regex.Replace(File.ReadAllText(list), @"^(GameVersion\.assetbundle,\w+),\d+", "$1,1", RegexOptions.Multiline));
@@ -207,7 +207,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D7_CritFiles_TamperedAreDownloadedAgain()
+    public void CritFiles_TamperedAreDownloadedAgain()
     {
         Assert.True(Run());
         File.WriteAllText(Res(GameVer), "x");
@@ -220,7 +220,7 @@ public class DriverTests : SceneTest
     }
 
     [Theory, InlineData(false), InlineData(true)]
-    public void D8_GameStart_UMainOnMainCamera_FromAssemblyOrDllBundle(bool loadDll)
+    public void GameStart_UMainOnMainCamera_FromAssemblyOrDllBundle(bool loadDll)
     {
         Assert.True(Run(loadDll));
         Assert.True(driver == null);
@@ -238,7 +238,7 @@ public class DriverTests : SceneTest
     [InlineData("/config.txt", "1000")]
     [InlineData("/v1/res/DriverVersion.txt", "1001")]
     [InlineData("/v1/res/" + GameVer, "1003")]
-    public void D9_FailedDownload_ConfirmFirstButtonRetriesTheStep(string path, string code)
+    public void FailedDownload_ConfirmFirstButtonRetriesTheStep(string path, string code)
     {
         server.Broken[path] = true;
         Console.SetIn(new Answer(() => { server.Broken.Clear(); return "1"; }));
@@ -247,7 +247,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D9_VersionFileNotWritten_ConfirmFirstButtonDownloadsAgain()
+    public void VersionFileNotWritten_ConfirmFirstButtonDownloadsAgain()
     {
         Write(dataDir + "/persistent/driver_conf", Encoding.UTF8.GetBytes("{\"lastVersionName\":\"1.0\"}"));
         Directory.CreateDirectory(Res("DriverVersion.txt"));   // the file cannot be written
@@ -258,7 +258,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D9_Downloader_NoRetry_OneAttemptThenFailure()
+    public void Downloader_NoRetry_OneAttemptThenFailure()
     {
         server.Broken["/config.txt"] = true;
         string failed = null;
@@ -268,7 +268,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D9_DllLoadFailure_RetryThenSecondButtonQuits()
+    public void DllLoadFailure_RetryThenSecondButtonQuits()
     {
         Console.SetIn(new StringReader("1\n"));
         Assert.False(Run(loadDll: true, checkUpdate: false));
@@ -282,7 +282,7 @@ public class DriverTests : SceneTest
     [InlineData(CheckAppVersionResult.OnNetError, "1103", "started")]
     [InlineData(CheckAppVersionResult.OnCancelForceUpdate, "", "quit")]
     [InlineData(CheckAppVersionResult.OnForceUpdateLoading, "", "waits")]
-    public void D9_CheckAppVersion_EachResult(CheckAppVersionResult result, string code, string outcome)
+    public void CheckAppVersion_EachResult(CheckAppVersionResult result, string code, string outcome)
     {
         SDKProxy.instance.sdkEnabled = true;
         SDKProxy.instance.checkAppVersionResult = result;
@@ -295,7 +295,7 @@ public class DriverTests : SceneTest
     }
 
     [Fact]
-    public void D10_NoCheckUpdate_NothingDownloaded_PublicUrls_GameStarts()
+    public void NoCheckUpdate_NothingDownloaded_PublicUrls_GameStarts()
     {
         Assert.True(Run(checkUpdate: false));
         Assert.Empty(server.Requests);

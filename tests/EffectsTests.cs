@@ -7,7 +7,7 @@ using FxMove = XG.Game.Utils.Component.ForEffect.EffectMove;
 using FxRotation = XG.Game.Utils.Component.ForEffect.EffectRotation;
 using FxUV = XG.Game.Utils.Component.ForEffect.EffectUV;
 
-// Effect components (jobs E1-E12) put on objects as a prefab gives them, run by stepping frames.
+// Effect components put on objects as a prefab gives them, run by stepping frames.
 public class EffectsTests : SceneTest
 {
     static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"expected {expected:F3}, got {actual}");
@@ -30,7 +30,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E1_EffectMono_DestroyedAfterLifeTime()
+    public void EffectMono_DestroyedAfterLifeTime()
     {
         var go = Inactive("fx");
         go.AddComponent<EffectMono>().LifeTime = 0.5f;
@@ -45,7 +45,7 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(true, 3.5f)]
     [InlineData(false, 3f)]
-    public void E1_EffectMono_LifeTimeFromPlayingParticlesOrAnimation(bool particlesPlay, float life)
+    public void EffectMono_LifeTimeFromPlayingParticlesOrAnimation(bool particlesPlay, float life)
     {
         var go = Inactive("fx");
         go.AddComponent<EffectMono>();
@@ -62,7 +62,7 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(true, 1, -1f)]
     [InlineData(true, 0, 1f)]
-    public void E1_EffectMono_MirrorForLauncher1_LoopStays(bool mirror, int force, float scaleX)
+    public void EffectMono_MirrorForLauncher1_LoopStays(bool mirror, int force, float scaleX)
     {
         var go = Inactive("fx");
         var m = go.AddComponent<EffectMono>();
@@ -78,7 +78,7 @@ public class EffectsTests : SceneTest
     [InlineData(typeof(global::EffectTool), 0.5f)]
     [InlineData(typeof(global::EffectTool), 0f)]
     [InlineData(typeof(FxDelay), 0.5f)]
-    public void E2_ChildrenActivatedAfterDelay(Type type, float delay)
+    public void ChildrenActivatedAfterDelay(Type type, float delay)
     {
         var go = Inactive("fx");
         var child = Child(go);
@@ -92,7 +92,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E2_Delay_CancelledOnDisable_RearmedOnEnable()
+    public void Delay_CancelledOnDisable_RearmedOnEnable()
     {
         var go = Inactive("fx");
         var child = Child(go);
@@ -116,7 +116,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E2_EffectDelay_RestartAndStop()
+    public void EffectDelay_RestartAndStop()
     {
         var go = Inactive("fx");
         var child = Child(go);
@@ -137,7 +137,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E3_EffectMove_Rotation_UV()
+    public void EffectMove_Rotation_UV()
     {
         var mover = Inactive("move");
         mover.transform.rotation = Quaternion.Euler(0, 90, 0);
@@ -166,7 +166,7 @@ public class EffectsTests : SceneTest
     // Offsets wrap back by 10 once past +-10; restart goes back to the start values.
     [Theory]
     [InlineData(9.9f, 1f, 0.1f)]
-    public void E3_EffectUV_WrapsPast10_RestartResets(float start, float speed, float wrapped)
+    public void EffectUV_WrapsPast10_RestartResets(float start, float speed, float wrapped)
     {
         var go = Inactive("uv");
         var mat = Renderer<MeshRenderer>(go).sharedMaterial;
@@ -181,7 +181,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E4_TextureOffsetsAndScales_FrameByFrame()
+    public void TextureOffsetsAndScales_FrameByFrame()
     {
         var sheet = Inactive("sheet");
         var sheetR = Renderer<MeshRenderer>(sheet);
@@ -226,7 +226,7 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(true, 0f, 0f)]
     [InlineData(false, 0.25f, 0.5f)]
-    public void E4_AnimatedTextureUVEx_PlayOnceHides_LoopWraps(bool once, float scaleX, float scaleY)
+    public void AnimatedTextureUVEx_PlayOnceHides_LoopWraps(bool once, float scaleX, float scaleY)
     {
         var go = Inactive("sheet");
         var r = Renderer<MeshRenderer>(go);
@@ -243,7 +243,7 @@ public class EffectsTests : SceneTest
     [InlineData(1, true, 6)]
     [InlineData(-1, true, 0)]
     [InlineData(1, false, 0)]
-    public void E4_TextureUVAnimation_DestroyedAfterLoopTimes(int loops, bool destroy, int destroyedAtFrame)
+    public void TextureUVAnimation_DestroyedAfterLoopTimes(int loops, bool destroy, int destroyedAtFrame)
     {
         var go = Inactive("uvAnim");
         Renderer<MeshRenderer>(go);
@@ -261,7 +261,7 @@ public class EffectsTests : SceneTest
     [InlineData(new[] { 3001, 3002 }, 3001, 3002)]
     [InlineData(new int[0], 3100, 2000)]
     [InlineData(null, 2000, 2000)]
-    public void E5_SetRenderQueue(int[] queues, int q0, int q1)
+    public void SetRenderQueue(int[] queues, int q0, int q1)
     {
         var go = Inactive("fx");
         var r = go.AddComponent<MeshRenderer>();
@@ -279,7 +279,7 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void E6_TimedObjectDestructor(bool detach)
+    public void TimedObjectDestructor(bool detach)
     {
         var go = Inactive("fx");
         var child = Child(go);
@@ -297,7 +297,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E7_BillboardsTurnToCamera()
+    public void BillboardsTurnToCamera()
     {
         var cam = StartGame();
         cam.transform.position = new Vector3(4, 10, 6);
@@ -317,7 +317,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E8_AnimationEventCallBack_ByAnimationEventMessages()
+    public void AnimationEventCallBack_ByAnimationEventMessages()
     {
         var go = Inactive("model");
         var cb = go.AddComponent<AnimationEventCallBack>();
@@ -334,7 +334,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E9_GrowingBranch_LogoFlash()
+    public void GrowingBranch_LogoFlash()
     {
         var branch = Inactive("branch");
         var br = Renderer<MeshRenderer>(branch);
@@ -355,7 +355,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E9_Lightning_GlobalsAndKeyword_ClearedOnDisable()
+    public void Lightning_GlobalsAndKeyword_ClearedOnDisable()
     {
         var wall = Inactive("wall");
         var wallMat = Renderer<MeshRenderer>(wall).sharedMaterial;
@@ -378,7 +378,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E9_FarFogPlane_FogGlobalsFollowsCamera()
+    public void FarFogPlane_FogGlobalsFollowsCamera()
     {
         var cam = StartGame();
         cam.transform.position = new Vector3(0, 1, -10);
@@ -403,7 +403,7 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void E9_CharacterMaterialController_EmissiveFlow(bool flow)
+    public void CharacterMaterialController_EmissiveFlow(bool flow)
     {
         var go = Inactive("hero");
         var shared = Mat("hero");
@@ -418,7 +418,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E10_ParticleSystemScale_FollowsParentScale()
+    public void ParticleSystemScale_FollowsParentScale()
     {
         var parent = new GameObject("parent");
         parent.transform.localScale = new Vector3(2, 2, 2);
@@ -440,7 +440,7 @@ public class EffectsTests : SceneTest
     [Theory]
     [InlineData(false, -2f)]
     [InlineData(true, -6f)]
-    public void E10_ParticleZOffset_MovesTowardCamera(bool dynamic, float z)
+    public void ParticleZOffset_MovesTowardCamera(bool dynamic, float z)
     {
         var cam = StartGame();
         cam.transform.position = new Vector3(0, 0, -10);
@@ -453,7 +453,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E10_ParticleZOffset_ShaderOffsetOnChildParticles()
+    public void ParticleZOffset_ShaderOffsetOnChildParticles()
     {
         var go = Inactive("fx");
         var ps = Child(go, "ps").AddComponent<ParticleSystem>();
@@ -465,7 +465,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E11_LightmapInfoData_AppliedAtAwake()
+    public void LightmapInfoData_AppliedAtAwake()
     {
         var go = Inactive("rock");
         var info = go.AddComponent<LightmapInfoData>();
@@ -478,7 +478,7 @@ public class EffectsTests : SceneTest
     }
 
     [Fact]
-    public void E12_RainsplashBox_UsesManagersMeshCoveringItsArea()
+    public void RainsplashBox_UsesManagersMeshCoveringItsArea()
     {
         var cam = StartGame();
         cam.transform.position = new Vector3(0, 2, -20);

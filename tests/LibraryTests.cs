@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Library jobs L1-L9: the plugins and helpers as the Driver and the game call them.
+// Library calls: the plugins and helpers as the Driver and the game call them.
 public class LibraryTests : SceneTest
 {
     // SimpleLogger.instance opened its log file and registered its log callback at its first use, under the data path
@@ -36,7 +36,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L1_SimpleLogger_WritesLinesAndCapturesEngineLog()
+    public void SimpleLogger_WritesLinesAndCapturesEngineLog()
     {
         var log = NewLogger();
         log.Info("hello {0}", 7);
@@ -48,7 +48,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L1_SimpleLogger_LevelFilterAndBadFormat()
+    public void SimpleLogger_LevelFilterAndBadFormat()
     {
         var log = NewLogger();
         log.CurrentLogLevels = LogLevel.WARNING | LogLevel.EXCEPT;
@@ -68,7 +68,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L1_SimpleLogger_NoLogFileOrDiskFull_LoggingGoesOn()
+    public void SimpleLogger_NoLogFileOrDiskFull_LoggingGoesOn()
     {
         string logDir = Application.persistentDataPath + "/log";
         Directory.CreateDirectory(Application.persistentDataPath);
@@ -87,7 +87,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L2_ApmSimpleLogger_Error_ReportsServer0Uid0AndVersionCode()
+    public void ApmSimpleLogger_Error_ReportsServer0Uid0AndVersionCode()
     {
         SimpleLogger.instance.CurrentLogLevels |= LogLevel.ERROR;
         var seen = EngineLog();
@@ -103,7 +103,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L3_MD5Hash_GetAndVerifyStringsBytesStreams()
+    public void MD5Hash_GetAndVerifyStringsBytesStreams()
     {
         const string abc = "900150983cd24fb0d6963f7d28e17f72";
         var bytes = Encoding.UTF8.GetBytes("abc");
@@ -117,7 +117,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L4_DESCrypto_EncryptDecryptWithKeyAndGenerateKey()
+    public void DESCrypto_EncryptDecryptWithKeyAndGenerateKey()
     {
         var key = Encoding.ASCII.GetBytes("12345678");
         var enc = DESCrypto.Encrypt(Encoding.ASCII.GetBytes("hello"), key);
@@ -131,7 +131,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L5_SerializerUtils_SerializeToFileAndBack()
+    public void SerializerUtils_SerializeToFileAndBack()
     {
         var path = dataDir + "/urls.bin";
         SerializerUtils.Serialize(new UrlList { updateUrl = "http://host/res" }, path);
@@ -140,7 +140,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L5_SerializerUtils_NullObjectBadBytesAndBadPathAreLogged()
+    public void SerializerUtils_NullObjectBadBytesAndBadPathAreLogged()
     {
         SimpleLogger.instance.CurrentLogLevels |= LogLevel.ERROR;
         var seen = EngineLog();
@@ -155,7 +155,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L6_NetUtils_IPLiteralAndUrlHost()
+    public void NetUtils_IPLiteralAndUrlHost()
     {
         Assert.Equal("127.0.0.1", NetUtils.GetIPAddrStr("127.0.0.1"));
         Assert.Equal("127.0.0.1", NetUtils.GetIPAddrStr("http://127.0.0.1:8000/res/config.txt"));
@@ -164,7 +164,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L6_NetUtils_UnknownHostGivesEmptyAndIsLogged()
+    public void NetUtils_UnknownHostGivesEmptyAndIsLogged()
     {
         SimpleLogger.instance.CurrentLogLevels |= LogLevel.ERROR;
         var seen = EngineLog();
@@ -174,7 +174,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L7_Task_RunPauseUnpauseStopAndNaturalEnd()
+    public void Task_RunPauseUnpauseStopAndNaturalEnd()
     {
         int n = 0;
         var ends = new List<bool>();
@@ -205,7 +205,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L7_CoroutineMgr_RunsACoroutineAnotherWaitsOnAcrossASceneLoad()
+    public void CoroutineMgr_RunsACoroutineAnotherWaitsOnAcrossASceneLoad()
     {
         var log = new List<string>();
         IEnumerator Inner() { log.Add("inner"); yield return new WaitForSeconds(0.2f); log.Add("inner done"); }
@@ -239,7 +239,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L8_DriverVersionMgr_CollectsChangedFilesAndMarksThemUpdated()
+    public void DriverVersionMgr_CollectsChangedFilesAndMarksThemUpdated()
     {
         var mgr = VersionMgr("a.ab,AAAA,100,1\r\nb.ab,bbbb,250,2\r\n", "a.ab,aaaa,100,1");
         Assert.Equal(new[] { "b.ab" }, ToUpdate(mgr, out int size));
@@ -252,7 +252,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L8_DriverVersionMgr_SkipsMalformedLinesAndComparesHashesInEitherCase()
+    public void DriverVersionMgr_SkipsMalformedLinesAndComparesHashesInEitherCase()
     {
         string md5OfA = MD5Hash.Get("a").ToUpperInvariant();
         var mgr = VersionMgr("a.ab," + md5OfA + ",1,1\r\n\r\nnocomma\r\nb.ab,x,2\r\nc.ab,x,big,3\r\nd,x,1,1,1\r\n"
@@ -268,7 +268,7 @@ public class LibraryTests : SceneTest
     }
 
     [Fact]
-    public void L8_DriverVersionMgr_MarkUpdatedKeepsLocalSizeAndSkipsUnknownAndCheckOff()
+    public void DriverVersionMgr_MarkUpdatedKeepsLocalSizeAndSkipsUnknownAndCheckOff()
     {
         var mgr = VersionMgr("a.ab,new1,10,9\nb.ab,bbbb,20,2", "a.ab,old,1,1\nb.ab,BBBB,20,2");
         Assert.Equal(new[] { "a.ab" }, ToUpdate(mgr, out _));
@@ -294,7 +294,7 @@ public class LibraryTests : SceneTest
     // DriverLoadingBG makes its object at first use and keeps it (DontDestroyOnLoad), so only this test may use it:
     // EngineHost.Reset destroys it with the scene.
     [Fact]
-    public void L9_DriverLoadingBG_SetParentSetBGAndDispose()
+    public void DriverLoadingBG_SetParentSetBGAndDispose()
     {
         var root = new GameObject("UIRoot").transform;
         new GameObject("ProgInfo").transform.SetParent(root);

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Game.Shading.Runtime.GameQualitySettings;
 
-// Rendering jobs R1-R13: render passes, post effects and shading components on cameras and objects of a stand-in
+// Rendering: render passes, post effects and shading components on cameras and objects of a stand-in
 // scene, the shader loader registered by the game's start (UMain).
 public class RenderingTests : SceneTest
 {
@@ -97,7 +97,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R1_MobileBloomDofColorGrading_AddsPassesDrawsAndRemovesThem()
+    public void MobileBloomDofColorGrading_AddsPassesDrawsAndRemovesThem()
     {
         var cam = StartGame();
         var bloom = Bloom(cam, b => { b.BloomCutoff = 0.3f; b.BloomStrength = 0.6f; b.DOFApature = 2f; b.ColorMatrix0 = new Vector4(0.5f, 0, 0, 0); b.Saturation = 0.7f; });
@@ -124,7 +124,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R2_LightShaftAndScreenDistortion_DrawInsideTheBloom()
+    public void LightShaftAndScreenDistortion_DrawInsideTheBloom()
     {
         var cam = StartGame();
         var shaft = Inactive("Shaft").AddComponent<MOGO2_LightShaftEffect>();
@@ -158,7 +158,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R3_MeshExplosionDistortion_CurvesDriveMaterialAndPassesFollowIt()
+    public void MeshExplosionDistortion_CurvesDriveMaterialAndPassesFollowIt()
     {
         var cam = StartGame();
         var d = Explosion("Explosion");
@@ -183,7 +183,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R4_NormalDepthRenderPass_CountedCappedAndSetsGlobals()
+    public void NormalDepthRenderPass_CountedCappedAndSetsGlobals()
     {
         var cam = StartGame();
         NormalDepthRenderPassSettings.AllowNormalDepthTotalCount = 2;
@@ -204,7 +204,7 @@ public class RenderingTests : SceneTest
     }
 
     [Theory, InlineData(0), InlineData(1)]
-    public void R5_PostProcessColorGrading_ChartOrMatrixByQuality(int quality)
+    public void PostProcessColorGrading_ChartOrMatrixByQuality(int quality)
     {
         var cam = StartGame();
         Assert.True(PostProcessRenderPass.EnablePostProcessRenderPassFor(cam));
@@ -221,7 +221,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R6_FakePointLight_ParamsFromTransformAndCurve_AddsSHToItsProbes()
+    public void FakePointLight_ParamsFromTransformAndCurve_AddsSHToItsProbes()
     {
         StartGame();
         LevelProbes(new Vector3(1, 1, 10), new Vector3(0, 1, 11.5f), new Vector3(0, 1, 20));
@@ -248,7 +248,7 @@ public class RenderingTests : SceneTest
         new[] { "_ZComp", "_StencilCompFront", "_StencilPassFrontOp", "_StencilZFailFrontOp", "_StencilPassBackOp", "_StencilZFailBackOp" }.Select(m.GetInt).ToArray();
 
     [Fact]
-    public void R6_FakePointLight_RealLightStencilForCameraInsideThenOutside()
+    public void FakePointLight_RealLightStencilForCameraInsideThenOutside()
     {
         var cam = StartGame();
         FakePointLightSettings.bRealLight = true;
@@ -270,7 +270,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R7_LightProbeMgrProxy_LightsTheLevelsProbesOnceAFrameAndResetsThem()
+    public void LightProbeMgrProxy_LightsTheLevelsProbesOnceAFrameAndResetsThem()
     {
         StartGame();
         var proxy = LevelProbes(new Vector3(0, 0, 10), new Vector3(3, 0, 10), new Vector3(-3, 0, 10), new Vector3(10, 0, 10));
@@ -297,7 +297,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R7_ProbePartition_AnswersProbesWithinRadiusAcrossVoxels()
+    public void ProbePartition_AnswersProbesWithinRadiusAcrossVoxels()
     {
         var sp = LevelProbes(new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(1.9f, 0, 0), new Vector3(2.1f, 0, 0),
                              new Vector3(0, 0, -3.9f), new Vector3(5, 5, 5)).sp;
@@ -312,7 +312,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R8_LightStreakOcclusion_FacesCameraFadesOffScreenAndBack()
+    public void LightStreakOcclusion_FacesCameraFadesOffScreenAndBack()
     {
         StartGame();
         var go = Box("Streak", new Vector3(0, 0, 10));
@@ -331,7 +331,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R8_LightStreakOcclusion_OccluderOnItsLayerHidesTheStreak()
+    public void LightStreakOcclusion_OccluderOnItsLayerHidesTheStreak()
     {
         StartGame();
         var go = Box("Streak", new Vector3(0, 0, 10));
@@ -356,7 +356,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R8_LightStreakEyeDependent_ScalesByReflectedLightSeenFromEye()
+    public void LightStreakEyeDependent_ScalesByReflectedLightSeenFromEye()
     {
         var cam = StartGame();
         var go = Inactive("Streak", new GameObject("Surface").transform);   // normal -up: light reflected to (0.6, 0.8, 0)
@@ -378,7 +378,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R9_FrustumCulling_ProxyChildCullsParentRendererByCamera()
+    public void FrustumCulling_ProxyChildCullsParentRendererByCamera()
     {
         var cam = StartGame();
         var go = Box("Tree", new Vector3(0, 0, 10));
@@ -403,7 +403,7 @@ public class RenderingTests : SceneTest
     [InlineData(QUALITYLEVEL.QL_HIGH, 250, "1111110", 0, 8f)]
     [InlineData(QUALITYLEVEL.QL_MEDIUM, 200, "1101000", 1, 0f)]
     [InlineData(QUALITYLEVEL.QL_LOW, 150, "0000000", 1, 0f)]
-    public void R10_GameQualitySettings_SetQualityForEachLevel(QUALITYLEVEL level, int lod, string flags, int colorGrading, float shadow)
+    public void GameQualitySettings_SetQualityForEachLevel(QUALITYLEVEL level, int lod, string flags, int colorGrading, float shadow)
     {
         SetQuality(level == QUALITYLEVEL.QL_LOW ? QUALITYLEVEL.QL_HIGH : QUALITYLEVEL.QL_LOW);
         SetQuality(level);
@@ -413,7 +413,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R10_GameQualitySettings_FirstSetQualityAppliesTheDefaultLevel()
+    public void GameQualitySettings_FirstSetQualityAppliesTheDefaultLevel()
     {
         typeof(GameQualitySettings).GetField("bInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);   // a new start
         Quality = QUALITYLEVEL.QL_ULTRA;
@@ -434,7 +434,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R11_SimpleAnimate_TriangleWaveAndDegreesPerSecond()
+    public void SimpleAnimate_TriangleWaveAndDegreesPerSecond()
     {
         var move = Animate(SimpleAnimate.SimpleAnimateType.TRANSLATION, new Vector3(1, 2, 0));
         var grow = Animate(SimpleAnimate.SimpleAnimateType.SCALE, new Vector3(1, 0, 0));
@@ -452,7 +452,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R12_ImageEffects_SetValuesAndBlitOnRenderImage()
+    public void ImageEffects_SetValuesAndBlitOnRenderImage()
     {
         var cam = StartGame();
         var go = cam.gameObject;
@@ -482,7 +482,7 @@ public class RenderingTests : SceneTest
     }
 
     [Fact]
-    public void R13_InvisibleHide_RendererFollowsScaledBoundsInFrustum()
+    public void InvisibleHide_RendererFollowsScaledBoundsInFrustum()
     {
         StartGame();
         var go = Box("Wall", new Vector3(0, 8, 10));

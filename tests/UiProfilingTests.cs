@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Xunit;
 
-// UI components (U1-U4) driven by the event system's calls, and the QualitySwitch panel (P1) by IMGUI clicks.
+// UI components driven by the event system's calls, and the QualitySwitch panel by IMGUI clicks.
 public class UiProfilingTests : SceneTest
 {
     public override void Dispose()
@@ -18,7 +18,7 @@ public class UiProfilingTests : SceneTest
     static PointerEventData Pointer(float x, float y) => new PointerEventData(null) { position = new Vector2(x, y) };
 
     [Fact]
-    public void U1_BoundTooltip_ShowsTextAtPointerOrTrigger_HidesOnExit()
+    public void BoundTooltip_ShowsTextAtPointerOrTrigger_HidesOnExit()
     {
         var tip = Inactive("tooltip");
         var item = tip.AddComponent<BoundTooltipItem>();
@@ -49,7 +49,7 @@ public class UiProfilingTests : SceneTest
     [InlineData(true, false, false, false)]
     [InlineData(true, false, true, true)]
     [InlineData(false, false, false, true)]
-    public void U2_UIButtonSound_PlaysOnClick_UnlessButtonDisabled(bool hasButton, bool buttonEnabled, bool playOnDisable, bool plays)
+    public void UIButtonSound_PlaysOnClick_UnlessButtonDisabled(bool hasButton, bool buttonEnabled, bool playOnDisable, bool plays)
     {
         var go = Inactive("btn");
         if (hasButton) go.AddComponent<Button>().enabled = buttonEnabled;
@@ -63,7 +63,7 @@ public class UiProfilingTests : SceneTest
     }
 
     [Fact]
-    public void U3_CanvasDepthVOList_CollectsChildrenInactiveToo()
+    public void CanvasDepthVOList_CollectsChildrenInactiveToo()
     {
         var module = Inactive("UIModule");
         var list = module.AddComponent<CanvasDepthVOList>();
@@ -81,7 +81,7 @@ public class UiProfilingTests : SceneTest
     }
 
     [Fact]
-    public void U4_Accordion_AddsLayoutToggleGroupAndFitter()
+    public void Accordion_AddsLayoutToggleGroupAndFitter()
     {
         var go = new GameObject("accordion");
         go.AddComponent<Accordion>();
@@ -136,7 +136,7 @@ public class UiProfilingTests : SceneTest
     }
 
     [Fact]
-    public void P1_QualitySwitch_AppliesSettings_FpsCounter_PrintsAtEnd()
+    public void QualitySwitch_AppliesSettings_FpsCounter_PrintsAtEnd()
     {
         var s = new Stage();
         var log = new List<string>();
@@ -168,7 +168,7 @@ public class UiProfilingTests : SceneTest
     }
 
     [Fact]
-    public void P1_QualitySwitch_EachButtonCyclesItsSetting()
+    public void QualitySwitch_EachButtonCyclesItsSetting()
     {
         var s = new Stage();
         Panel(false);
