@@ -32,7 +32,7 @@ public class Global
     {
         get
         {
-            return (float)Screen.width / (float)Screen.height < (float)GameResolutionWidth / (float)GameResolutionHeight;
+            return (float)Screen.width / Screen.height < (float)GameResolutionWidth / GameResolutionHeight;
         }
     }
 

@@ -26,8 +26,8 @@ namespace Game.PerformanceProfiler
 			terrain = terrainComponent != null ? terrainComponent.gameObject : null;
             prs = FindObjectsOfType<ParticleRenderer>();
             particleSystems = FindObjectsOfType<ParticleSystem>();
-            animators = FindObjectsOfType<Animator>() as Animator[];
-            smrs = FindObjectsOfType<SkinnedMeshRenderer>() as SkinnedMeshRenderer[];
+            animators = FindObjectsOfType<Animator>();
+            smrs = FindObjectsOfType<SkinnedMeshRenderer>();
             testObjects = GameObject.FindGameObjectsWithTag("TestObject");
 			
             EnableShadow();

@@ -51,7 +51,7 @@ namespace Game.Shading.Runtime
 
 			Debug.Log ("createMesh");
 			_vertCountX = VerticesCountX;
-			float gridSize = (float)Screen.width / (float)(_vertCountX - 1);
+			float gridSize = (float)Screen.width / (_vertCountX - 1);
 			_vertCountY = (int)(Screen.height / gridSize) + 1;
 			mesh = PostProcessEffect.CreateScreenMesh(_vertCountX, _vertCountY);
 			mesh.name = "ScreenDistortMesh";

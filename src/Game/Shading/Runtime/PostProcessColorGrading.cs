@@ -54,7 +54,7 @@ namespace Game.Shading.Runtime
 				_ApplyMateral.SetTexture ("_ClutTex", colorChart2D);	// 查找表
 				// LUT: 32x32x32
 				// Texture2D: 1024x32
-				float cUnitNum = ((int)colorChart2D.height); // 32
+				float cUnitNum = colorChart2D.height; // 32
 				float cUnitNum_1 = (cUnitNum - 1.0f) / cUnitNum;
 				float cHalfUnit = 0.5f / cUnitNum;
 				Vector4 cScaleBias = new Vector4(cUnitNum_1, cHalfUnit, cUnitNum, 1.0f / cUnitNum);  

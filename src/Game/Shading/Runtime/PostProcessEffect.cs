@@ -50,11 +50,11 @@ namespace Game.Shading.Runtime
                     bool onEdge = y == 0 || y == VertCountY - 1 || x == 0 || x == VertCountX - 1;
                     int in0 = y * VertCountX + x;
                     //x, y, z   
-                    vertices.Add(new Vector3(((float)x / (float)(VertCountX - 1)) * 2.0f - 1.0f,
-                                                         (1.0f - ((float)y / (float)(VertCountY - 1))) * 2.0f - 1.0f,
+                    vertices.Add(new Vector3(((float)x / (VertCountX - 1)) * 2.0f - 1.0f,
+                                                         (1.0f - ((float)y / (VertCountY - 1))) * 2.0f - 1.0f,
                                                           onEdge ? 0.0f : 1.0f));
                     //u, v   
-                    uvs.Add(new Vector2((float)x / (float)(VertCountX - 1), 1.0f - (float)y / (float)(VertCountY - 1)));
+                    uvs.Add(new Vector2((float)x / (VertCountX - 1), 1.0f - (float)y / (VertCountY - 1)));
                     if (y > 0 && x < VertCountX - 1)
                     {
                         indices.Add(in0 - VertCountX); indices.Add(in0 - VertCountX + 1); indices.Add(in0);
