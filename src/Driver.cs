@@ -295,7 +295,6 @@ public class Driver : MonoBehaviour
         }
 
         string curVersionName = SDKProxy.instance.getVersionName();
-        curVersionName = SDKProxy.instance.getVersionName();
         if(confObj == null)
         {
             confObj = new DriverConf();

@@ -124,8 +124,7 @@ namespace Plugins.UpdateSys
                 return null;
             }
 
-            var ret = new DriverVersionEntry(filePath, fileVer, byteSize, svnVersion);
-            return ret;
+            return new DriverVersionEntry(filePath, fileVer, byteSize, svnVersion);
         }
 
         public DriverVersionEntry Clone()

@@ -281,12 +281,11 @@ namespace Plugins.UpdateSys
         void UpdateLocalVersionFile()
         {
             var content = GenVersionsContentByDict(_localDriverVerDict);
-            var body = content;
         
             var fileFullPath = string.Format("{0}/{1}", FileUtils.resRoot, this.localDriverVerFilePath);
             // Rewrites the whole local list each time a single file is marked, so the file on disk
             // matches the dictionary after every update.
-            FileUtils.CreateBinFile(fileFullPath, _versionFileEncoding.GetBytes(body));
+            FileUtils.CreateBinFile(fileFullPath, _versionFileEncoding.GetBytes(content));
         }
     }
 

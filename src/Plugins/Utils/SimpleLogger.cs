@@ -172,8 +172,7 @@ namespace Plugins.Utils
                 // 得到调用函数的MethodBase实例，2为向上2层
                 var methodSite = trace.GetFrame(2);
                 var callingMethod = methodSite.GetMethod();
-                var libName = callingMethod.ReflectedType.Name + '.' + callingMethod.Name + "(): ";
-                return libName;
+                return callingMethod.ReflectedType.Name + '.' + callingMethod.Name + "(): ";
             }
             return "StackInfo";
         }

@@ -53,8 +53,7 @@ namespace Plugins.XG
 
     public class UBinder : System.Runtime.Serialization.SerializationBinder {
         public override Type BindToType(string assemblyName, string typeName) {
-            Assembly m_assembly = Assembly.GetExecutingAssembly();
-            return m_assembly.GetType(typeName);
+            return Assembly.GetExecutingAssembly().GetType(typeName);
         }
     }
 }

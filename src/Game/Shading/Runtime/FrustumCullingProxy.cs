@@ -50,7 +50,7 @@ namespace Game.Shading.Runtime
                 proxyGO.transform.position = this.gameObject.transform.position;
                 proxyGO.transform.rotation = Quaternion.identity;
 
-                FrustumCulling fc = proxyGO.AddComponent<FrustumCulling>();
+                proxyGO.AddComponent<FrustumCulling>();
             }
         }
     }
