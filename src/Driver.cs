@@ -541,11 +541,11 @@ public class Driver : MonoBehaviour
         {
             StartCoroutine(SimpleLoader.instance.Load(dllFilePath,
                  delegate (Object obj, WWW www){
-                    TextAsset Obj = obj as TextAsset;
+                    TextAsset dllAsset = obj as TextAsset;
 
-                    if (Obj.bytes[0] == 88 && Obj.bytes[1] == 88)
+                    if (dllAsset.bytes[0] == 88 && dllAsset.bytes[1] == 88)
                     {
-                        List<byte> bytes = new List<byte>(Obj.bytes);
+                        List<byte> bytes = new List<byte>(dllAsset.bytes);
                         bytes.RemoveRange(0, 2);
 
                         byte[] decBytes = DESCrypto.Decrypt(bytes.ToArray(), DESCrypto.GetResNumber());
@@ -555,7 +555,7 @@ public class Driver : MonoBehaviour
                     }
                     else
                     {
-                        Global.assembly = Assembly.Load(Obj.bytes);
+                        Global.assembly = Assembly.Load(dllAsset.bytes);
                     }
 
                     isDllLoaded = true;

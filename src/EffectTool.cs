@@ -1,7 +1,7 @@
 /*
  * Delays an effect by keeping all direct children inactive from Awake until delayTime seconds have
  * passed, then activating them once. Start activates them at once when delayTime is exactly 0.
- * Otherwise Update counts _timer down and sets flag, so the activation runs only one time.
+ * Otherwise Update counts _timer down and sets _activated, so the activation runs only one time.
  */
 using UnityEngine;
 
@@ -13,9 +13,9 @@ public class EffectTool : MonoBehaviour
     public float delayTime = 0;
 
     private float _timer;
-    private bool flag;
+    private bool _activated;
 
-    private Transform t;
+    private Transform _child;
 
     void Awake()
     {
@@ -24,28 +24,28 @@ public class EffectTool : MonoBehaviour
         {
             // Only direct children are switched, and their own children follow them in the
             // hierarchy.
-            t = this.transform.GetChild(i);
-            if (t != null)
+            _child = this.transform.GetChild(i);
+            if (_child != null)
             {
-                t.gameObject.SetActive(false);
+                _child.gameObject.SetActive(false);
             }
         }
     }
 
     void Start()
     {
-        flag = false;
+        _activated = false;
         _timer = delayTime;
         if (delayTime == 0)
         {
-            flag = true;
+            _activated = true;
             int len = this.transform.childCount;
             for (int i = 0; i < len; i++)
             {
-                t = this.transform.GetChild(i);
-                if (t != null)
+                _child = this.transform.GetChild(i);
+                if (_child != null)
                 {
-                    t.gameObject.SetActive(true);
+                    _child.gameObject.SetActive(true);
                 }
             }
         }
@@ -53,7 +53,7 @@ public class EffectTool : MonoBehaviour
 
     void Update()
     {
-        if (!flag)
+        if (!_activated)
         {
             // A negative delayTime is already at or below zero, so children appear on the first
             // Update rather than in Start.
@@ -63,13 +63,13 @@ public class EffectTool : MonoBehaviour
                 int len = this.transform.childCount;
                 for (int i = 0; i < len; i++)
                 {
-                    t = this.transform.GetChild(i);
-                    if (t != null)
+                    _child = this.transform.GetChild(i);
+                    if (_child != null)
                     {
-                        t.gameObject.SetActive(true);
+                        _child.gameObject.SetActive(true);
                     }
                 }
-                flag = true;
+                _activated = true;
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Game.Shading.Runtime
         public bool Distortion;
         private float distortTime;
         private Renderer renderer;
-        private float LiftTime = 1f;
+        private float LifeTime = 1f;
 
         public AnimationCurve DistortionStrength;
         public AnimationCurve DistortionAlpha;
@@ -55,7 +55,7 @@ namespace Game.Shading.Runtime
             if (!Distortion)
                 return;
             distortTime += Time.deltaTime;
-            if (distortTime >= LiftTime)
+            if (distortTime >= LifeTime)
             {
                 if (IsLoop)
                 {
@@ -63,7 +63,7 @@ namespace Game.Shading.Runtime
                 }
                 else
                 {
-                    distortTime = LiftTime;
+                    distortTime = LifeTime;
                 }
             }
             else if (distortTime < 0)
@@ -72,7 +72,7 @@ namespace Game.Shading.Runtime
             }
 
 
-            float Mult = distortTime / LiftTime;
+            float Mult = distortTime / LifeTime;
 
             float strength = Mathf.Clamp(DistortionStrength.Evaluate(Mult), -5, 5) * 1000;
             float alpha = Mathf.Clamp(DistortionAlpha.Evaluate(Mult), 0, 1);
