@@ -10,14 +10,14 @@ if (args.Length < 3)
 }
 EngineHost.SetPaths(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]));
 EngineHost.Version = args[2];
-int t = Array.IndexOf(args, "--timeout");
-float timeout = t > 0 ? float.Parse(args[t + 1]) : 60f;
+int timeoutArg = Array.IndexOf(args, "--timeout");
+float timeout = timeoutArg > 0 ? float.Parse(args[timeoutArg + 1]) : 60f;
 // --sdk RESULT: the SDK is on and answers checkAppVersion with RESULT (a CheckAppVersionResult name).
-int s = Array.IndexOf(args, "--sdk");
-if (s > 0)
+int sdkArg = Array.IndexOf(args, "--sdk");
+if (sdkArg > 0)
 {
     SDKProxy.instance.sdkEnabled = true;
-    SDKProxy.instance.checkAppVersionResult = Enum.Parse<CheckAppVersionResult>(args[s + 1]);
+    SDKProxy.instance.checkAppVersionResult = Enum.Parse<CheckAppVersionResult>(args[sdkArg + 1]);
 }
 
 var driver = DriverScene.Load(args.Contains("--loaddll"), !args.Contains("--no-update"));
